@@ -1,0 +1,51 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CountDownManager : MonoBehaviour
+{
+	[SerializeField]
+	private Text txtTime;
+
+	bool isRun;
+	float timer;
+
+	public void InitNew(float _time)
+	{
+		timer = _time;
+		isRun = true;
+	}
+
+	void Update()
+	{
+		if (isRun == false)
+			return;
+		
+		if (timer > 0)
+		{
+			int t = (int)timer;
+			timer -= Time.deltaTime;
+			ShowTime();
+		}
+		else
+		{
+			Stop();
+		}
+	}
+
+	public void Show()
+	{
+		txtTime.gameObject.SetActive(true);
+	}
+
+	void ShowTime()
+	{
+		int t = (int)timer;
+		txtTime.text = t.ToString();
+	}
+
+	public void Stop()
+	{
+		isRun = false;
+		txtTime.gameObject.SetActive(false);
+	}
+}
