@@ -1,6 +1,3 @@
-using RalvaLia;
-using Engine;
-using Engine.Utilities;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;

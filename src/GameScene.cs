@@ -1,0 +1,13 @@
+/// <summary>
+/// Scene names, as loaded by GameHelper.ChangeScene.
+/// </summary>
+public enum GameScene
+{
+    LoginScene,
+    HomeScene,
+    WaitingRoom,
+    TLMNScene,
+    PhomScene,
+    TaiXiuScene,
+    XiToScene
+}

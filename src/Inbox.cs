@@ -1,0 +1,6 @@
+/// <summary>
+/// One message of the player's inbox.
+/// </summary>
+public class Inbox
+{
+}
