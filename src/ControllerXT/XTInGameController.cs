@@ -567,6 +567,7 @@ namespace ControllerXT
                 case "cheat":
                     txtCheat.text = "Cheat";
                     RqStartGame();
+                    HandleNextWorkInQueue();
                     break;
                 case "6":
                     PlaySound("Sounds/Common/VaoPhong");
@@ -606,9 +607,11 @@ namespace ControllerXT
                     RspExitGame(gp);
                     break;
                 case "127":
+                    WorkDone = true;
                     StartCoroutine(ArenaKick());
                     break;
                 case "128":
+                    WorkDone = true;
                     StartCoroutine(TimesUp());
                     break;
             }

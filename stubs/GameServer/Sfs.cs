@@ -171,15 +171,17 @@ namespace GameServer
             ReceivedRequest request = new ReceivedRequest { UserId = s.UserId, Cmd = cmd, Params = ToJson(parameters), Room = room != null ? room.Name : null };
             received.Add(request);
             Console.WriteLine("SFS ext " + request);
-            if (!replies.TryGetValue(cmd, out JsonNode rule))
+            // A rule "CMD@ROOM" answers the requests sent in that room; it is tried before the rule "CMD".
+            string key = room != null && replies.ContainsKey(cmd + "@" + room.Name) ? cmd + "@" + room.Name : cmd;
+            if (!replies.TryGetValue(key, out JsonNode rule))
                 return;
             JsonNode entry = rule;
             if (rule is JsonArray list)
             {
                 if (list.Count == 0)
                     return;
-                replyCount.TryGetValue(cmd, out int n);
-                replyCount[cmd] = n + 1;
+                replyCount.TryGetValue(key, out int n);
+                replyCount[key] = n + 1;
                 entry = list[Math.Min(n, list.Count - 1)];
             }
             IEnumerable<JsonNode> packets = entry is JsonArray many ? many : new[] { entry };
