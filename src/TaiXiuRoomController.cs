@@ -479,9 +479,10 @@ public class TaiXiuRoomController : MonoBehaviour
 
 		countDownRoutine = StartCoroutine(AnimateCountDownTime());
 		yield return new WaitForSeconds(1f);
-		// Runs one second after the new countdown has started, so the table is cleared while the
-		// timer is already running.
+		// Runs one second after the new countdown has started, so the table, with its bet totals,
+		// is cleared while the timer is already running.
 		RemoveChipsInButtons();
+		this.CurrentAllBets.Clear();
 		UnHighlightAllButtons();
 		WinMoney.text = TXUtil.ConvertMoneyToText(0);
 		BettedMoney.text = TXUtil.ConvertMoneyToText(0);
