@@ -16,6 +16,7 @@ namespace Host
         {
             SceneManager.AddBuilder("LoginScene", LoginScene.Build);
             SceneManager.AddBuilder("XiToScene", XiToScene.Build);
+            SceneManager.AddBuilder("TaiXiuScene", TaiXiuScene.Build);
         }
 
         public static int Main(string[] _args)
