@@ -17,6 +17,7 @@ namespace Host
             SceneManager.AddBuilder("LoginScene", LoginScene.Build);
             SceneManager.AddBuilder("XiToScene", XiToScene.Build);
             SceneManager.AddBuilder("TaiXiuScene", TaiXiuScene.Build);
+            SceneManager.AddBuilder("PhomScene", PhomScene.Build);
         }
 
         public static int Main(string[] _args)

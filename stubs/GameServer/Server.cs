@@ -81,6 +81,8 @@ namespace GameServer
                 foreach (KeyValuePair<string, JsonNode> kv in (s["sfs"] as JsonObject) ?? new JsonObject())
                     replies[kv.Key] = kv.Value;
                 replyCount.Clear();
+                received.Clear();
+                restLog.Clear();
                 foreach (JsonNode user in (s["users"] as JsonArray) ?? new JsonArray())
                 {
                     string name = (string)user["username"];
@@ -123,6 +125,10 @@ namespace GameServer
             JsonNode node = JsonNode.Parse(json);
             lock (gate)
             {
+                // A rule for a plain cmd answers it in every room: the rules of that cmd for one room go.
+                foreach (string key in new List<string>(replies.Keys))
+                    if (key.StartsWith(cmd + "@"))
+                        replies.Remove(key);
                 replies[cmd] = node;
                 replyCount.Remove(cmd);
             }
