@@ -15,6 +15,7 @@ namespace Host
         public static void RegisterScenes()
         {
             SceneManager.AddBuilder("LoginScene", LoginScene.Build);
+            SceneManager.AddBuilder("TLMNScene", TLMNScene.Build);
         }
 
         public static int Main(string[] _args)

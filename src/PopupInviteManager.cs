@@ -103,7 +103,7 @@ public class PopupInviteManager : MonoBehaviour
             string name = array2[3];
             int vip = int.Parse(array2[4]);
             // i / 2 == 1 is true only for rows 2 and 3.
-            itemPlayerInviteView.Init(i / 2 == 1, id, name, avatar, chip, vip, new BaseCallBack.onCallBackInt(this.ItemChildOnClick));
+            itemPlayerInviteView.Init(i / 2 == 1, id, avatar, name, chip, vip, new BaseCallBack.onCallBackInt(this.ItemChildOnClick));
             this.lstId.Add(id);
         }
         this.ClearAllitem(array.Length);

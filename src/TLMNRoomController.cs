@@ -1218,8 +1218,8 @@ public class TLMNRoomController : MonoBehaviour
             player.chip = 0;
         }
         player.gold.text = Utilities.GetStringMoneyByLong(player.chip);
-        // MyInfo.CHIP is overwritten for every player passed in, not just the local one.
-        MyInfo.CHIP = player.chip;
+        if (player == this.player)
+            MyInfo.CHIP = player.chip;
         if (money >= 0)
         {
             player.moneyText.color = Color.yellow;

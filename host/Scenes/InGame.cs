@@ -86,8 +86,8 @@ namespace Host
             GameObject go = B.Obj("PopupModule", _parent);
             go.tag = "Module";
             B.Button("btnModule", go.transform, "Cài đặt");
-            B.Obj("wifi1", go.transform);
-            B.Obj("wifi2", go.transform);
+            B.Obj("wifi1", go.transform, false);
+            B.Obj("wifi2", go.transform, false);
             Transform panel = B.Obj("panel", go.transform, false).transform;
             Button sound = B.Button("btnSound", panel, "Âm thanh");
             B.Obj("SoundOn", sound.transform);
