@@ -39,6 +39,7 @@ namespace Host
             B.Set(deck, "jqkSprites", Named("FaceJ", "FaceQ", "FaceK"));
 
             TLMNPlayer player = Seat<TLMNPlayer>("Player", canvas, rc);
+            // SortCards lays the hand at the group's own position, and PickCard lowers a card back to y -2.9.
             player.cardGroup.transform.localPosition = new Vector3(0, -2.9f);
             Transform buttons = B.Obj("buttonsGroup", player.transform, false).transform;
             Button("btnSendCard", buttons, "Đánh", rc, "RequestSendCard");
@@ -61,6 +62,8 @@ namespace Host
             Button("btnInvite", canvas, "Mời", rc, "BtnInviteOnClick");
             PopupChatManager chat = InGame.Chat(canvas, new[] { player.transform, seats[0].transform, seats[1].transform, seats[2].transform });
             PopupModuleInGameManager module = InGame.Module(canvas);
+            // The settings button opens the in-game settings; the Module popup the controller shows shares its
+            // panel and buttons, which the in-game manager wires.
             ((Button)B.Get(module, "btnModule")).onClick.AddPersistentListener(rc, "ShowSetting");
             B.Set(rc, "Module", B.Wire(module.gameObject.AddComponent<PopupModuleManager>()));
             B.Set(rc, "popupInvite", InGame.Invite(canvas));
@@ -69,6 +72,7 @@ namespace Host
             B.Set(rc, "btnChat", B.Get(chat, "btnChat"));
             B.Set(rc, "player", player);
             B.Set(rc, "enemies", seats);
+            // A serialized list loads empty, never null.
             B.Set(rc, "currentCards", new List<Card>());
             B.Set(rc, "rankSprite", Named("Nhat", "Nhi", "Ba", "Bet"));
             B.Set(rc, "cardTypeSprites", Named("3DoiThong", "TuQuy", "4DoiThong", "ToiTrang11", "ToiTrang12", "ToiTrang13", "ToiTrang14", "Cong"));
