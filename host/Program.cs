@@ -18,6 +18,7 @@ namespace Host
             SceneManager.AddBuilder("XiToScene", XiToScene.Build);
             SceneManager.AddBuilder("TaiXiuScene", TaiXiuScene.Build);
             SceneManager.AddBuilder("PhomScene", PhomScene.Build);
+            SceneManager.AddBuilder("TLMNScene", TLMNScene.Build);
         }
 
         public static int Main(string[] _args)

@@ -32,6 +32,7 @@ namespace GameServer
         private readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
         private TcpListener sfs;
         private int lastUserId;
+        private readonly Dictionary<string, int> userIds = new Dictionary<string, int>();
 
         private void StartSfs(int port)
         {
@@ -160,7 +161,10 @@ namespace GameServer
                 Send(s, new JsonObject { ["t"] = "login_error", ["msg"] = error });
                 return;
             }
-            s.UserId = ++lastUserId;
+            // Each account keeps the user id of its first login: ids count from 1 in the order accounts first log in.
+            if (!userIds.TryGetValue(user, out int id))
+                userIds[user] = id = ++lastUserId;
+            s.UserId = id;
             s.Name = user;
             Console.WriteLine("SFS login #" + s.UserId + " " + user + " zone " + zone);
             Send(s, new JsonObject { ["t"] = "login", ["uid"] = s.UserId, ["name"] = user, ["zone"] = zone });
