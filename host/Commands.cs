@@ -118,7 +118,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The active object at PATH (names joined by '/', from a root object).
+        /// The active object at PATH (names joined by '/', from a root object; "name#N" picks among namesakes).
         /// </summary>
         public static GameObject Find(string _path)
         {
@@ -138,10 +138,15 @@ namespace Host
         {
             if (_index == _names.Length)
                 return _parent.gameObject;
+            // "name#N" is the N-th (from 0) active child of that name, for rows made from one prefab.
+            string name = _names[_index];
+            int hash = name.LastIndexOf('#'), nth = -1;
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+                name = name.Substring(0, hash);
             for (int i = 0; i < _parent.childCount; i++)
             {
                 Transform child = _parent.GetChild(i);
-                if (child.name != _names[_index] || !child.gameObject.activeInHierarchy)
+                if (child.name != name || !child.gameObject.activeInHierarchy || nth-- > 0)
                     continue;
                 GameObject found = Find(child, _names, _index + 1);
                 if (found != null)
@@ -186,6 +191,14 @@ namespace Host
             Toggle tg = _trsf.GetComponent<Toggle>();
             if (tg != null)
                 line.Append(tg.isOn ? " [toggle on]" : " [toggle off]");
+            Dropdown dd = _trsf.GetComponent<Dropdown>();
+            if (dd != null)
+            {
+                line.Append(" [dropdown ").Append(dd.value);
+                foreach (Dropdown.OptionData option in dd.options)
+                    line.Append(" | ").Append(option.text);
+                line.Append(']');
+            }
             Slider sl = _trsf.GetComponent<Slider>();
             if (sl != null)
                 line.Append(" [slider ").Append(sl.value.ToString(CultureInfo.InvariantCulture)).Append(']');

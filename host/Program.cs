@@ -15,6 +15,7 @@ namespace Host
         public static void RegisterScenes()
         {
             SceneManager.AddBuilder("LoginScene", LoginScene.Build);
+            SceneManager.AddBuilder("HomeScene", HomeScene.Build);
         }
 
         public static int Main(string[] _args)

@@ -3,4 +3,9 @@
 /// </summary>
 public class Inbox
 {
+    public string ID;
+    public string Title;
+    public string Content;
+    public string Time;
+    public bool IsRead;
 }

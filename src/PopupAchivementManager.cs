@@ -432,9 +432,10 @@ public class PopupAchivementManager : MonoBehaviour {
         if (!isRspXT)
         {
             jsonXT = _json;
-            // Shown on arrival even when another game's tab is selected, so a late reply can
-            // replace the visible board.
-            ShowTopWin(_json);
+            // Drawn only while this game's toggle is on; otherwise its toggle shows the cached
+            // reply later.
+            if (toggleXiTo.isOn)
+                ShowTopWin(_json);
             isRspXT = true;
         }
         LOADING = false;
@@ -445,7 +446,8 @@ public class PopupAchivementManager : MonoBehaviour {
         if (!isRspMB)
         {
             jsonMB = _json;
-            ShowTopWin(_json);
+            if (toggleMB.isOn)
+                ShowTopWin(_json);
             isRspMB = true;
         }
         LOADING = false;
@@ -456,7 +458,8 @@ public class PopupAchivementManager : MonoBehaviour {
         if (!isRspTLMN)
         {
             jsonTLMN = _json;
-            ShowTopWin(_json);
+            if (toggleTLNM.isOn)
+                ShowTopWin(_json);
             isRspTLMN = true;
         }
         LOADING = false;
@@ -467,7 +470,8 @@ public class PopupAchivementManager : MonoBehaviour {
         if (!isRspPhom)
         {
             jsonPhom = _json;
-            ShowTopWin(_json);
+            if (togglePhom.isOn)
+                ShowTopWin(_json);
             isRspPhom = true;
         }
         LOADING = false;

@@ -222,11 +222,15 @@ public class PopupShopManager : MonoBehaviour {
 		GameHelper.IsUpgradeVip = results["msg_upgrade_vip"].Value;
 		
 		// The VIP upgrade message is chained after the result alert, so the player sees the two
-		// one after the other.
+		// one after the other; without one, OK closes the alert.
 		Alert.Show(results["msg"].Value, ()=>{
 			if (!string.IsNullOrEmpty(GameHelper.IsUpgradeVip))
 			{
 				Alert.Show(GameHelper.IsUpgradeVip, ()=>{ Alert.Hide() ; });
+			}
+			else
+			{
+				Alert.Hide();
 			}
 		});
 
@@ -447,8 +451,7 @@ public class PopupShopManager : MonoBehaviour {
 				}
 			});
 		} else if (results["status"].AsInt == 0) {
-			// On status 0 the alert text is read from the "sms" field, not from "msg".
-			Alert.Show ((string) results["sms"], Alert.Hide);
+			Alert.Show ((string) results["msg"], Alert.Hide);
 		}
 	}
 	#endregion

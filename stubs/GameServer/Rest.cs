@@ -30,6 +30,7 @@ namespace GameServer
         private static readonly byte[] BlankPng = MakeBlankPng();
 
         private readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+        private readonly HashSet<int> arenaRegistered = new HashSet<int>();
         private HttpListener http;
 
         private void StartRest(int port)
@@ -148,11 +149,29 @@ namespace GameServer
                     case "/api/v1/payment/cardcharging":
                         return new JsonObject { ["status"] = 0, ["msg"] = "Nạp thẻ không thành công. Thẻ không hợp lệ hoặc đã được sử dụng." };
                     case "/api/v1/payment/inapp":
-                        return new JsonObject { ["status"] = 0, ["msg"] = "Giao dịch không thành công.", ["sms"] = "Giao dịch không thành công. Vui lòng thử lại sau." };
+                        return new JsonObject { ["status"] = 0, ["msg"] = "Giao dịch không thành công. Vui lòng thử lại sau." };
                     case "/api/v1/game/init":
                         JsonObject init = rest.TryGetValue(path, out JsonNode initNode) ? initNode.DeepClone().AsObject() : new JsonObject();
                         init["sfs"] = new JsonObject { ["ip"] = "127.0.0.1", ["port"] = SfsPort };
                         return init;
+                    case "/api/v1/arena/data":
+                        JsonNode arena = rest.TryGetValue(path, out JsonNode arenaNode) ? arenaNode.DeepClone() : new JsonObject();
+                        Account player = ByToken(token);
+                        if (player != null && arenaRegistered.Contains(player.Id))
+                            arena["is_regis"] = 1;
+                        return arena;
+                    case "/api/v1/arena/regis":
+                        return ArenaRegister(ByToken(token));
+                    case "/api/v1/event/exchangecard":
+                    case "/api/v1/event/exchangechip":
+                        return Exchange(ByToken(token), path.EndsWith("card"), form);
+                    case "/api/v1/users/removeinbox":
+                        JsonArray inbox = rest.TryGetValue("/api/v1/users/inbox", out JsonNode inboxNode) ? inboxNode["data"] as JsonArray : null;
+                        JsonNode message = inbox == null ? null : inbox.FirstOrDefault(m => m["id"] != null && m["id"].ToString() == Field(form, "remove_id"));
+                        if (message == null)
+                            return Error(404, "Thư không tồn tại");
+                        inbox.Remove(message);
+                        return new JsonObject { ["code"] = 200, ["message"] = "Đã xóa thư." };
                 }
                 if (rest.TryGetValue(path, out JsonNode node))
                     return node == null ? null : node.DeepClone();
@@ -187,9 +206,57 @@ namespace GameServer
             return account.Data.DeepClone();
         }
 
+        private Account ByToken(string token)
+        {
+            return accounts.Values.FirstOrDefault(a => token != null && a.Token == token);
+        }
+
+        // The fee is the "chip_regis" of the scenario's arena data; it is taken from the account's chips.
+        private JsonNode ArenaRegister(Account account)
+        {
+            if (account == null)
+                return Error(401, "Phiên đăng nhập đã hết hạn, vui lòng đăng nhập lại");
+            long fee = rest.TryGetValue("/api/v1/arena/data", out JsonNode arena) ? long.Parse(arena["chip_regis"].ToString()) : 0;
+            JsonObject items = account.Data["items"].AsObject();
+            long chip = long.Parse(items["chip"].ToString());
+            if (chip < fee)
+                return Error(403, "Không đủ CHIP đăng ký đấu trường.");
+            items["chip"] = chip - fee;
+            arenaRegistered.Add(account.Id);
+            return new JsonObject { ["items"] = items.DeepClone() };
+        }
+
+        // Gold for a phone card (form provider, amount) or for chips (form gold) at the rates of the scenario's
+        // /game/exchange; the gold is taken from the account and the chips added to it.
+        private JsonNode Exchange(Account account, bool card, Dictionary<string, string> form)
+        {
+            if (account == null)
+                return Error(401, "Phiên đăng nhập đã hết hạn, vui lòng đăng nhập lại");
+            JsonArray rates = rest.TryGetValue("/api/v1/game/exchange", out JsonNode exchange) ? exchange[card ? "card" : "chip"] as JsonArray : null;
+            string wanted = Field(form, card ? "amount" : "gold");
+            JsonNode rate = rates == null ? null : rates.FirstOrDefault(r => r[card ? "value" : "gold"].ToString() == wanted);
+            if (rate == null)
+                return new JsonObject { ["status"] = 0, ["msg"] = "Gói đổi thưởng không tồn tại." };
+            JsonObject items = account.Data["items"].AsObject();
+            long gold = long.Parse(items["gold"].ToString()) - long.Parse(rate["gold"].ToString());
+            if (gold < 0)
+                return new JsonObject { ["status"] = 0, ["msg"] = "Số Gold không đủ." };
+            items["gold"] = gold;
+            if (!card)
+                items["chip"] = long.Parse(items["chip"].ToString()) + long.Parse(rate["chip"].ToString());
+            string msg = card ? "Đổi thẻ " + Field(form, "provider").ToUpperInvariant() + " " + Money(rate["value"]) + " thành công. Mã thẻ đã được gửi vào hộp thư."
+                : "Bạn đã đổi thành công " + Money(rate["chip"]) + " chip.";
+            return new JsonObject { ["status"] = 1, ["msg"] = msg, ["items"] = items.DeepClone() };
+        }
+
+        private static string Money(JsonNode value)
+        {
+            return long.Parse(value.ToString()).ToString("#,##0", System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         private JsonNode UpdateAccount(string token, Dictionary<string, string> form)
         {
-            Account account = accounts.Values.FirstOrDefault(a => token != null && a.Token == token);
+            Account account = ByToken(token);
             if (account == null)
                 return Error(401, "Phiên đăng nhập đã hết hạn, vui lòng đăng nhập lại");
             if (form.ContainsKey("pwd"))
@@ -211,7 +278,7 @@ namespace GameServer
         // The scenario's "account" template, then the preset user's own fields over it.
         private Account NewAccount(string name, string password, JsonObject overrides)
         {
-            int id = 100001 + accounts.Count;
+            int id = accounts.TryGetValue(name, out Account old) ? old.Id : 100001 + accounts.Count;
             JsonObject data = new JsonObject { ["id"] = id, ["username"] = name };
             Merge(data, scenario["account"] as JsonObject);
             Merge(data, overrides);
@@ -219,7 +286,10 @@ namespace GameServer
             if (!(data["info"] is JsonObject))
                 data["info"] = new JsonObject();
             Account account = new Account { Id = id, Password = password, Data = data };
-            SetNewToken(account);
+            if (old != null)
+                data["token"] = old.Data["token"].DeepClone();
+            else
+                SetNewToken(account);
             accounts[name] = account;
             return account;
         }

@@ -66,8 +66,9 @@ namespace GameServer
             get { lock (gate) return restLog.ToArray(); }
         }
 
-        // Rereads the scenario: REST answers, reply rules (their counters restart) and the account template.
-        // Accounts and connections are kept.
+        // Rereads the scenario: REST answers, reply rules (their counters restart), the account template and the
+        // preset users (their data and password as the scenario has them, no arena registration). Other accounts and
+        // connections are kept.
         public void Reload()
         {
             JsonObject s = JsonNode.Parse(File.ReadAllText(scenarioPath)).AsObject();
@@ -81,12 +82,9 @@ namespace GameServer
                 foreach (KeyValuePair<string, JsonNode> kv in (s["sfs"] as JsonObject) ?? new JsonObject())
                     replies[kv.Key] = kv.Value;
                 replyCount.Clear();
+                arenaRegistered.Clear();
                 foreach (JsonNode user in (s["users"] as JsonArray) ?? new JsonArray())
-                {
-                    string name = (string)user["username"];
-                    if (!accounts.ContainsKey(name))
-                        NewAccount(name, (string)user["pwd"], user.AsObject());
-                }
+                    NewAccount((string)user["username"], (string)user["pwd"], user.AsObject());
             }
             Console.WriteLine("scenario " + scenarioPath);
         }

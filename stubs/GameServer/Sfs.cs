@@ -171,15 +171,21 @@ namespace GameServer
             ReceivedRequest request = new ReceivedRequest { UserId = s.UserId, Cmd = cmd, Params = ToJson(parameters), Room = room != null ? room.Name : null };
             received.Add(request);
             Console.WriteLine("SFS ext " + request);
-            if (!replies.TryGetValue(cmd, out JsonNode rule))
+            string key = RuleKey(cmd, parameters);
+            if (key == null)
+            {
+                if (cmd == "122")
+                    SendExtension(new[] { s }, cmd, Balances(s));
                 return;
+            }
+            JsonNode rule = replies[key];
             JsonNode entry = rule;
             if (rule is JsonArray list)
             {
                 if (list.Count == 0)
                     return;
-                replyCount.TryGetValue(cmd, out int n);
-                replyCount[cmd] = n + 1;
+                replyCount.TryGetValue(key, out int n);
+                replyCount[key] = n + 1;
                 entry = list[Math.Min(n, list.Count - 1)];
             }
             IEnumerable<JsonNode> packets = entry is JsonArray many ? many : new[] { entry };
@@ -194,6 +200,26 @@ namespace GameServer
                     : new[] { s };
                 SendExtension(targets.ToArray(), (string)packet["cmd"], packet["data"] as JsonObject);
             }
+        }
+
+        // A rule "CMD:KEY=VALUE" answers the requests whose parameter KEY has VALUE; it is tried before the rule "CMD".
+        private string RuleKey(string cmd, JsonObject parameters)
+        {
+            foreach (KeyValuePair<string, JsonNode> kv in parameters)
+            {
+                string key = cmd + ":" + kv.Key + "=" + kv.Value;
+                if (replies.ContainsKey(key))
+                    return key;
+            }
+            return replies.ContainsKey(cmd) ? cmd : null;
+        }
+
+        // Without a rule, "122" (refresh) answers the balances of the sender's account.
+        private JsonObject Balances(Session s)
+        {
+            Account account = accounts.Values.FirstOrDefault(a => a.Id.ToString() == s.Name);
+            JsonNode items = account != null ? account.Data["items"] : null;
+            return items == null ? new JsonObject() : new JsonObject { ["chip"] = items["chip"]?.DeepClone(), ["gold"] = items["gold"]?.DeepClone(), ["vp"] = items["vippoint"]?.DeepClone() };
         }
 
         private void Join(Session s, string name)
