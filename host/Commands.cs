@@ -140,8 +140,10 @@ namespace Host
                 return _parent.gameObject;
             // "name#N" is the N-th (from 0) active child of that name, for rows made from one prefab.
             string name = _names[_index];
-            int hash = name.LastIndexOf('#'), nth = -1;
-            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+            int hash = name.LastIndexOf('#'), nth;
+            if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out nth))
+                nth = -1;
+            else
                 name = name.Substring(0, hash);
             for (int i = 0; i < _parent.childCount; i++)
             {
@@ -149,7 +151,7 @@ namespace Host
                 if (child.name != name || !child.gameObject.activeInHierarchy || nth-- > 0)
                     continue;
                 GameObject found = Find(child, _names, _index + 1);
-                if (found != null)
+                if (found != null || nth == -1)
                     return found;
             }
             return null;

@@ -16,6 +16,7 @@ namespace Host
         {
             SceneManager.AddBuilder("LoginScene", LoginScene.Build);
             SceneManager.AddBuilder("HomeScene", HomeScene.Build);
+            SceneManager.AddBuilder("WaitingRoom", WaitingRoom.Build);
         }
 
         public static int Main(string[] _args)

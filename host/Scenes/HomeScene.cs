@@ -71,7 +71,7 @@ namespace Host
             return _btn;
         }
 
-        private static Toggle Tab(string _name, ToggleGroup _group, bool _isOn, string _label)
+        internal static Toggle Tab(string _name, ToggleGroup _group, bool _isOn, string _label)
         {
             Toggle tg = B.Toggle(_name, _group.transform, _isOn, _group);
             tg.transform.GetChild(1).GetComponent<Text>().text = _label;

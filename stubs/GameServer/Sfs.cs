@@ -198,23 +198,36 @@ namespace GameServer
                 IEnumerable<Session> targets = to == "all" ? sessions.Where(x => x.UserId != 0)
                     : to == "room" ? sessions.Where(x => x.UserId != 0 && x.Room != null && x.Room == s.Room)
                     : new[] { s };
-                SendExtension(targets.ToArray(), (string)packet["cmd"], packet["data"] as JsonObject);
+                JsonObject data = packet["data"] is JsonObject d ? d.DeepClone().AsObject() : null;
+                if (data != null)
+                {
+                    // "$chip", "$gold" and "$vp" stand for the sender's balances.
+                    JsonObject balances = Balances(s);
+                    foreach (KeyValuePair<string, JsonNode> kv in data.ToArray())
+                        if (kv.Value is JsonValue v && v.TryGetValue(out string text) && text.StartsWith("$") && balances.ContainsKey(text.Substring(1)))
+                            data[kv.Key] = balances[text.Substring(1)]?.DeepClone();
+                }
+                SendExtension(targets.ToArray(), (string)packet["cmd"], data);
             }
         }
 
-        // A rule "CMD:KEY=VALUE" answers the requests whose parameter KEY has VALUE; it is tried before the rule "CMD".
+        // A rule "CMD:KEY=VALUE" answers the requests whose parameter KEY has VALUE; such rules are tried in scenario
+        // order, before the rule "CMD".
         private string RuleKey(string cmd, JsonObject parameters)
         {
-            foreach (KeyValuePair<string, JsonNode> kv in parameters)
+            foreach (string key in replies.Keys)
             {
-                string key = cmd + ":" + kv.Key + "=" + kv.Value;
-                if (replies.ContainsKey(key))
+                int eq = key.IndexOf('=');
+                if (eq < 0 || !key.StartsWith(cmd + ":"))
+                    continue;
+                JsonNode value = parameters[key.Substring(cmd.Length + 1, eq - cmd.Length - 1)];
+                if (value != null && value.ToString() == key.Substring(eq + 1))
                     return key;
             }
             return replies.ContainsKey(cmd) ? cmd : null;
         }
 
-        // Without a rule, "122" (refresh) answers the balances of the sender's account.
+        // The balances of the sender's account, as "122" (refresh) carries them.
         private JsonObject Balances(Session s)
         {
             Account account = accounts.Values.FirstOrDefault(a => a.Id.ToString() == s.Name);
