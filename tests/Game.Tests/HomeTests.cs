@@ -121,20 +121,11 @@ namespace Game.Tests
 
             Do("click Canvas/HomeView/Header/btnAvatar");
             Do("click " + p + "btnChangePass");
-            Do("type " + p + "panelChangePass/inputOldPass 123456");
-            Do("type " + p + "panelChangePass/inputNewPass1 abc");
-            Do("type " + p + "panelChangePass/inputNewPass2 abc");
-            Do("click " + p + "panelChangePass/btnUpdatePass");
+            ChangePass(p, "123456", "abc");
             Assert.Equal("Mật khẩu chứa ít nhất 6 ký tự.", TextAt(p + "panelChangePass/txtErrorPass"));
-            Do("type " + p + "panelChangePass/inputOldPass 654321");
-            Do("type " + p + "panelChangePass/inputNewPass1 abcdef");
-            Do("type " + p + "panelChangePass/inputNewPass2 abcdef");
-            Do("click " + p + "panelChangePass/btnUpdatePass");
+            ChangePass(p, "654321", "abcdef");
             Assert.True(Shows(p + "panelChangePass/txtErrorPass", "Mật khẩu cũ không đúng"));
-            Do("type " + p + "panelChangePass/inputOldPass 123456");
-            Do("type " + p + "panelChangePass/inputNewPass1 abcdef");
-            Do("type " + p + "panelChangePass/inputNewPass2 abcdef");
-            Do("click " + p + "panelChangePass/btnUpdatePass");
+            ChangePass(p, "123456", "abcdef");
             Assert.True(Shows(p + "panelChangePass/txtErrorPass", "Đổi mật khẩu thành công."));
             Assert.Equal("abcdef", GameHelper.GetPass());
 
@@ -149,6 +140,14 @@ namespace Game.Tests
             Do("click " + p + "btnClose");
             Assert.EndsWith("/" + chosen, Commands.Find<UnityEngine.UI.Image>("Canvas/HomeView/Header/btnAvatar/imgAvatar").sprite.name);
             Assert.Equal("{}", Sent("122"));
+        }
+
+        private static void ChangePass(string _popup, string _old, string _new)
+        {
+            Do("type " + _popup + "panelChangePass/inputOldPass " + _old);
+            Do("type " + _popup + "panelChangePass/inputNewPass1 " + _new);
+            Do("type " + _popup + "panelChangePass/inputNewPass2 " + _new);
+            Do("click " + _popup + "panelChangePass/btnUpdatePass");
         }
 
         [Fact]
