@@ -149,7 +149,7 @@ namespace Host
                 if (child.name != name || !child.gameObject.activeInHierarchy || nth-- > 0)
                     continue;
                 GameObject found = Find(child, _names, _index + 1);
-                if (found != null)
+                if (found != null || nth == -1)
                     return found;
             }
             return null;
@@ -191,6 +191,14 @@ namespace Host
             Toggle tg = _trsf.GetComponent<Toggle>();
             if (tg != null)
                 line.Append(tg.isOn ? " [toggle on]" : " [toggle off]");
+            Dropdown dd = _trsf.GetComponent<Dropdown>();
+            if (dd != null)
+            {
+                line.Append(" [dropdown ").Append(dd.value);
+                foreach (Dropdown.OptionData option in dd.options)
+                    line.Append(" | ").Append(option.text);
+                line.Append(']');
+            }
             Slider sl = _trsf.GetComponent<Slider>();
             if (sl != null)
                 line.Append(" [slider ").Append(sl.value.ToString(CultureInfo.InvariantCulture)).Append(']');

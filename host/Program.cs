@@ -19,6 +19,8 @@ namespace Host
             SceneManager.AddBuilder("TaiXiuScene", TaiXiuScene.Build);
             SceneManager.AddBuilder("PhomScene", PhomScene.Build);
             SceneManager.AddBuilder("TLMNScene", TLMNScene.Build);
+            SceneManager.AddBuilder("HomeScene", HomeScene.Build);
+            SceneManager.AddBuilder("WaitingRoom", WaitingRoom.Build);
         }
 
         public static int Main(string[] _args)

@@ -66,8 +66,9 @@ namespace GameServer
             get { lock (gate) return restLog.ToArray(); }
         }
 
-        // Rereads the scenario: REST answers, reply rules (their counters restart) and the account template.
-        // Accounts and connections are kept.
+        // Rereads the scenario: REST answers, reply rules (their counters restart), the account template and the
+        // preset users (their data and password as the scenario has them, no arena registration). Other accounts and
+        // connections are kept.
         public void Reload()
         {
             JsonObject s = JsonNode.Parse(File.ReadAllText(scenarioPath)).AsObject();
@@ -83,12 +84,9 @@ namespace GameServer
                 replyCount.Clear();
                 received.Clear();
                 restLog.Clear();
+                arenaRegistered.Clear();
                 foreach (JsonNode user in (s["users"] as JsonArray) ?? new JsonArray())
-                {
-                    string name = (string)user["username"];
-                    if (!accounts.ContainsKey(name))
-                        NewAccount(name, (string)user["pwd"], user.AsObject());
-                }
+                    NewAccount((string)user["username"], (string)user["pwd"], user.AsObject());
             }
             Console.WriteLine("scenario " + scenarioPath);
         }
@@ -125,9 +123,9 @@ namespace GameServer
             JsonNode node = JsonNode.Parse(json);
             lock (gate)
             {
-                // A rule for a plain cmd answers it in every room: the rules of that cmd for one room go.
+                // A rule for a plain cmd answers it everywhere: the rules of that cmd for one room or one parameter go.
                 foreach (string key in new List<string>(replies.Keys))
-                    if (key.StartsWith(cmd + "@"))
+                    if (key.StartsWith(cmd + "@") || key.StartsWith(cmd + ":"))
                         replies.Remove(key);
                 replies[cmd] = node;
                 replyCount.Remove(cmd);

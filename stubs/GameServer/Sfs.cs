@@ -175,10 +175,14 @@ namespace GameServer
             ReceivedRequest request = new ReceivedRequest { UserId = s.UserId, Cmd = cmd, Params = ToJson(parameters), Room = room != null ? room.Name : null };
             received.Add(request);
             Console.WriteLine("SFS ext " + request);
-            // A rule "CMD@ROOM" answers the requests sent in that room; it is tried before the rule "CMD".
-            string key = room != null && replies.ContainsKey(cmd + "@" + room.Name) ? cmd + "@" + room.Name : cmd;
-            if (!replies.TryGetValue(key, out JsonNode rule))
+            string key = RuleKey(cmd, parameters, room);
+            if (key == null)
+            {
+                if (cmd == "122")
+                    SendExtension(new[] { s }, cmd, Balances(s));
                 return;
+            }
+            JsonNode rule = replies[key];
             JsonNode entry = rule;
             if (rule is JsonArray list)
             {
@@ -198,8 +202,43 @@ namespace GameServer
                 IEnumerable<Session> targets = to == "all" ? sessions.Where(x => x.UserId != 0)
                     : to == "room" ? sessions.Where(x => x.UserId != 0 && x.Room != null && x.Room == s.Room)
                     : new[] { s };
-                SendExtension(targets.ToArray(), (string)packet["cmd"], packet["data"] as JsonObject);
+                JsonObject data = packet["data"] is JsonObject d ? d.DeepClone().AsObject() : null;
+                if (data != null)
+                {
+                    // "$chip", "$gold" and "$vp" stand for the sender's balances.
+                    JsonObject balances = Balances(s);
+                    foreach (KeyValuePair<string, JsonNode> kv in data.ToArray())
+                        if (kv.Value is JsonValue v && v.TryGetValue(out string text) && text.StartsWith("$") && balances.ContainsKey(text.Substring(1)))
+                            data[kv.Key] = balances[text.Substring(1)]?.DeepClone();
+                }
+                SendExtension(targets.ToArray(), (string)packet["cmd"], data);
             }
+        }
+
+        // A rule "CMD:KEY=VALUE" answers the requests whose parameter KEY has VALUE (such rules in scenario order);
+        // then a rule "CMD@ROOM" answers the requests sent in that room; then the rule "CMD".
+        private string RuleKey(string cmd, JsonObject parameters, Room room)
+        {
+            foreach (string key in replies.Keys)
+            {
+                int eq = key.IndexOf('=');
+                if (eq < 0 || !key.StartsWith(cmd + ":"))
+                    continue;
+                JsonNode value = parameters[key.Substring(cmd.Length + 1, eq - cmd.Length - 1)];
+                if (value != null && value.ToString() == key.Substring(eq + 1))
+                    return key;
+            }
+            if (room != null && replies.ContainsKey(cmd + "@" + room.Name))
+                return cmd + "@" + room.Name;
+            return replies.ContainsKey(cmd) ? cmd : null;
+        }
+
+        // The balances of the sender's account, as "122" (refresh) carries them.
+        private JsonObject Balances(Session s)
+        {
+            Account account = accounts.Values.FirstOrDefault(a => a.Id.ToString() == s.Name);
+            JsonNode items = account != null ? account.Data["items"] : null;
+            return items == null ? new JsonObject() : new JsonObject { ["chip"] = items["chip"]?.DeepClone(), ["gold"] = items["gold"]?.DeepClone(), ["vp"] = items["vippoint"]?.DeepClone() };
         }
 
         private void Join(Session s, string name)

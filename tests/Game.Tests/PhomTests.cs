@@ -306,7 +306,7 @@ namespace Game.Tests
             Assert.DoesNotContain(Server.Received, r => r.Cmd == "110");
             Reply("110", "[{'cmd':'110','data':{'uid':@me}}]");
             Do("click Canvas/btnExit");
-            Click("Canvas/PopupFull/panel/btnOk", () => Log.Any(l => l.Contains("Scene 'WaitingRoom' couldn't be loaded")));
+            Click("Canvas/PopupFull/panel/btnOk", () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "WaitingRoom");
             Assert.Contains("\"gid\":4", Server.Received.Last(r => r.Cmd == "5").Params);
         }
 

@@ -130,7 +130,7 @@ namespace Game.Tests
             Assert.False(Active("Canvas/History/HistoryPopupPanel"));
             Assert.Empty(Sent(sent, "110"));
             Do("click Canvas/btnExit");
-            Assert.True(Until(() => Log.Any(l => l.Contains("Scene 'HomeScene' couldn't be loaded"))));
+            Assert.True(Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene"));
             Assert.Single(Sent(sent, "110"));
             Assert.Equal(44000, MyInfo.CHIP);
         }
