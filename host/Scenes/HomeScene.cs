@@ -47,7 +47,7 @@ namespace Host
             B.Set(view, "lstEffect43", new List<GameObject> { B.Obj("Effect43", panelUI, false) });
 
             PopupAlertManager alert = LoginScene.PopupAlert("PopupAlert", canvas);
-            PopupFullManager full = PopupFull(canvas);
+            PopupFullManager full = InGame.Full(canvas);
             B.Set(home, "popupAlert", alert);
             B.Set(home, "popupFull", full);
             B.Set(home, "popupInvited", PopupInvited(canvas));
@@ -89,17 +89,6 @@ namespace Host
             for (int i = 0; i < 8; i++)
                 lights.Add(B.Image("light" + i, _parent));
             return lights;
-        }
-
-        public static PopupFullManager PopupFull(Transform _parent)
-        {
-            PopupFullManager full = B.Add<PopupFullManager>("PopupFull", _parent);
-            Transform panel = Panel(full);
-            B.Text("txtTitle", panel);
-            B.Text("txtContent", panel);
-            B.Button("btnCancel", panel, "Hủy");
-            B.Button("btnOk", panel, "Đồng ý");
-            return B.Wire(full);
         }
 
         public static PopupInvited PopupInvited(Transform _parent)

@@ -156,7 +156,7 @@ namespace Game.Tests
             EnterHome();
             string s = "Canvas/PopupShop/panel/";
             Do("click Canvas/HomeView/Header/btnShop");
-            Assert.Equal("Thẻ cào 10,000\nThẻ cào 20,000\nThẻ cào 50,000\nThẻ cào 100,000\n", TextAt(s + "panelCard/txtCardCost"));
+            Assert.True(Shows(s + "panelCard/txtCardCost", "Thẻ cào 10,000\nThẻ cào 20,000\nThẻ cào 50,000\nThẻ cào 100,000\n"));
             Do("choose " + s + "panelCard/dropProvider 1");
             Do("type " + s + "panelCard/inputCardSerial 10001234567");
             Do("type " + s + "panelCard/inputCardPin 123456789012");
@@ -175,6 +175,13 @@ namespace Game.Tests
             Assert.Equal("109,000 VNĐ", TextAt(s + "panelIAP/trsfInAppParent/objItemInApp(Clone)#1/txtCost"));
             Do("click " + s + "panelIAP/trsfInAppParent/objItemInApp(Clone)#1");
             Assert.True(Shows("Canvas/PopupShop/Alert/panel/panelAlert/txtContent", "Giao dịch không thành công."));
+
+            // A paid store purchase that the server finds unpaid shows the server's message.
+            Do("click Canvas/PopupShop/Alert/panel/panelAlert/btnOk");
+            UM_InAppPurchaseManager.TestPurchaseSucceeds = true;
+            Do("click " + s + "panelIAP/trsfInAppParent/objItemInApp(Clone)#1");
+            Assert.True(Shows("Canvas/PopupShop/Alert/panel/panelAlert/txtContent", "Giao dịch không thành công. Vui lòng thử lại sau."));
+            Assert.Contains(Server.RestLog, l => l.Contains("payment/inapp"));
         }
 
         [Fact]
