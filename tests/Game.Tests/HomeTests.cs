@@ -12,7 +12,7 @@ namespace Game.Tests
         /// <summary>
         /// Signs in and waits for the home screen; the alert shown on arrival is closed.
         /// </summary>
-        public static void EnterHome(string _user = "player01")
+        internal static void EnterHome(string _user = "player01")
         {
             SignIn(_user);
             Assert.True(Until(() => Commands.Find("Canvas/HomeView") != null), "no home screen");
