@@ -116,15 +116,10 @@ namespace Host
         /// </summary>
         public static Transform Prefabs()
         {
-            GameObject holder = GameObject.Find("Prefabs");
-            if (holder == null)
-            {
-                foreach (GameObject root in EngineLoop.RootObjects)
-                    if (root.name == "Prefabs")
-                        return root.transform;
-                holder = Obj("Prefabs", null, false);
-            }
-            return holder.transform;
+            foreach (GameObject root in EngineLoop.RootObjects)
+                if (root.name == "Prefabs")
+                    return root.transform;
+            return Obj("Prefabs", null, false).transform;
         }
 
         /// <summary>

@@ -125,7 +125,7 @@ namespace Host
             string[] names = _path.Split('/');
             foreach (GameObject root in EngineLoop.RootObjects)
             {
-                if (root == null || !root.activeInHierarchy || root.name != names[0])
+                if (!root.activeInHierarchy || root.name != names[0])
                     continue;
                 GameObject found = Find(root.transform, names, 1);
                 if (found != null)
@@ -168,7 +168,7 @@ namespace Host
         {
             StringBuilder sb = new StringBuilder();
             foreach (GameObject root in EngineLoop.RootObjects)
-                if (root != null && root.activeInHierarchy)
+                if (root.activeInHierarchy)
                     Describe(root.transform, root.name, sb);
             return sb.ToString().TrimEnd('\n');
         }

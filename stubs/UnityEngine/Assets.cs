@@ -76,7 +76,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         private AudioClip m_Clip;
-        private bool m_Playing;
 
         public AudioClip clip
         {
@@ -84,19 +83,13 @@ namespace UnityEngine
             set { m_Clip = value; }
         }
 
-        public bool isPlaying
-        {
-            get { return m_Playing; }
-        }
-
+        // There is no sound device: a clip plays nothing.
         public void Play()
         {
-            m_Playing = m_Clip != null;
         }
 
         public void Stop()
         {
-            m_Playing = false;
         }
     }
 
@@ -110,8 +103,6 @@ namespace UnityEngine
         private float m_Alpha = 1f;
         [SerializeField]
         private bool m_Interactable = true;
-        [SerializeField]
-        private bool m_BlocksRaycasts = true;
 
         public float alpha
         {
@@ -123,12 +114,6 @@ namespace UnityEngine
         {
             get { return m_Interactable; }
             set { m_Interactable = value; }
-        }
-
-        public bool blocksRaycasts
-        {
-            get { return m_BlocksRaycasts; }
-            set { m_BlocksRaycasts = value; }
         }
     }
 

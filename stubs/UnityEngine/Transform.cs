@@ -50,12 +50,6 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalScale : Scale(m_Parent.lossyScale, m_LocalScale); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return Normalize(m_LocalEulerAngles); }
-            set { m_LocalEulerAngles = value; }
-        }
-
         public Vector3 eulerAngles
         {
             get { return Normalize(WorldAngles()); }
@@ -202,11 +196,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
         }
 
         public IEnumerator GetEnumerator()
