@@ -1,6 +1,5 @@
 using System.Linq;
 using Host;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -28,11 +27,6 @@ namespace Game.Tests
         {
             GameServer.ReceivedRequest rq = Server.Received.LastOrDefault(r => r.Cmd == _cmd && r.UserId == MyInfo.SFS_ID);
             return rq == null ? null : rq.Params;
-        }
-
-        private static bool Shows(string _path, string _text)
-        {
-            return Until(() => TextAt(_path) == _text);
         }
 
         private bool Logged(string _text)
@@ -72,7 +66,7 @@ namespace Game.Tests
             Assert.True(Shows(Alert + "txtContent", "Không tìm thấy bàn chơi phù hợp"));
             Assert.Equal("{}", Sent("1"));
             Do("click Canvas/HomeView/panelUI/trsfItemGameParent/btnPhom");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "WaitingRoom"));
+            Assert.True(Scene("WaitingRoom"));
             Assert.Equal("{\"gid\":4}", Sent("5"));
             Assert.Equal(4, GameHelper.currentGid);
         }
@@ -327,7 +321,7 @@ namespace Game.Tests
                 Assert.True(Shows(Alert + "txtContent", alerts[i]));
             }
             Server.Push("124", "{\"result\":5,\"gid\":4}");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "PhomScene"));
+            Assert.True(Scene("PhomScene"));
         }
 
         [Fact]
@@ -345,7 +339,7 @@ namespace Game.Tests
             Commands.Run(1f);
             Assert.Null(Commands.Find("Canvas/PopupInvited/panel"));
             Do("click " + m + "btnLogOut");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "LoginScene"));
+            Assert.True(Scene("LoginScene"));
         }
 
         [Fact]
@@ -386,14 +380,14 @@ namespace Game.Tests
             Server.Push("45", "{\"ivn\":\"kieu_phong#12#4#1#1000#10000#\"}");
             Assert.True(Until(() => Commands.Find(panel) != null));
             Do("click " + i + "btnOK");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "PhomScene"));
+            Assert.True(Scene("PhomScene"));
             Assert.Equal("{\"rid\":12,\"gid\":4}", Sent("7"));
 
             Load("HomeScene");
             Server.DropAll();
             Assert.True(Shows(Alert + "txtContent", "Kết nối chưa ổn định, vui lòng đăng nhập lại"));
             Do("click " + Alert + "btnOk");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "LoginScene"));
+            Assert.True(Scene("LoginScene"));
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Linq;
 using Host;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -20,17 +19,12 @@ namespace Game.Tests
         {
             HomeTests.EnterHome();
             Do("click Canvas/HomeView/panelUI/trsfItemGameParent/btnPhom");
-            Assert.True(Until(() => TextAt(Fresher + "3/txtRoomId") == "104"), "no lobby");
+            Assert.True(Shows(Fresher + "3/txtRoomId", "104"), "no lobby");
         }
 
         private static string[] SentAll(string _cmd)
         {
             return Server.Received.Where(r => r.Cmd == _cmd && r.UserId == MyInfo.SFS_ID).Select(r => r.Params).ToArray();
-        }
-
-        private static bool Scene(string _name)
-        {
-            return Until(() => SceneManager.GetActiveScene().name == _name);
         }
 
         [Fact]
@@ -71,7 +65,7 @@ namespace Game.Tests
             Assert.Equal("Số bàn: 102", TextAt(Join + "txtContent"));
             Do("type " + Join + "inputPass 1111");
             Do("click " + Join + "btnOk");
-            Assert.True(Until(() => TextAt(Join + "txtError") == "Mật khẩu không chính xác"));
+            Assert.True(Shows(Join + "txtError", "Mật khẩu không chính xác"));
             Assert.Equal("{\"rid\":102,\"pwr\":\"1111\"}", SentAll("7").Last());
             Do("type " + Join + "inputPass 2468");
             Do("click " + Join + "btnOk");
@@ -85,7 +79,7 @@ namespace Game.Tests
             EnterLobby();
             Do("type " + UI + "inputRoomIdJoinRoom 99 9");
             Do("click " + UI + "btnEnter");
-            Assert.True(Until(() => TextAt(Alert + "txtContent") == "Bàn chơi không tồn tại"));
+            Assert.True(Shows(Alert + "txtContent", "Bàn chơi không tồn tại"));
             Assert.Equal("{\"rid\":999}", SentAll("7").Last());
             Do("click " + Alert + "btnOk");
             Assert.True(Until(() => SentAll("4").Length == 4));
@@ -115,7 +109,7 @@ namespace Game.Tests
             Do("slide " + Create + "sliderbet 2");
             Do("type " + Create + "inputPassword 1357");
             Do("click " + Create + "btnOK");
-            Assert.True(Until(() => TextAt(Create + "txtError") == "Số Chip không đủ. Vui lòng nạp thêm!"));
+            Assert.True(Shows(Create + "txtError", "Số Chip không đủ. Vui lòng nạp thêm!"));
             Assert.Equal("{\"rlv\":3,\"bm\":60000,\"pwr\":\"1357\"}", SentAll("3").Last());
             Do("click " + Create + "btnCancel");
 
@@ -131,14 +125,14 @@ namespace Game.Tests
         {
             EnterLobby();
             Do("click " + UI + "btnQuickGame");
-            Assert.True(Until(() => TextAt(Alert + "txtContent") == "Không tìm thấy bàn chơi phù hợp"));
+            Assert.True(Shows(Alert + "txtContent", "Không tìm thấy bàn chơi phù hợp"));
             Assert.Equal("{}", SentAll("121").Last());
             Do("click " + Alert + "btnOk");
             Do("click " + Fresher + "2");
-            Assert.True(Until(() => TextAt(Alert + "txtContent") == "Bàn chơi đã đầy"));
+            Assert.True(Shows(Alert + "txtContent", "Bàn chơi đã đầy"));
             Do("click " + Alert + "btnOk");
             Server.Push("-1", "{\"rs\":3}");
-            Assert.True(Until(() => TextAt(Alert + "txtContent") == "Số Chip không đủ. Vui lòng nạp thêm!"));
+            Assert.True(Shows(Alert + "txtContent", "Số Chip không đủ. Vui lòng nạp thêm!"));
             Do("click " + Alert + "btnOk");
             Assert.True(Until(() => SentAll("4").Length == 6));
             Do("click Canvas/LobbyView/Header/btnExit");
@@ -151,10 +145,10 @@ namespace Game.Tests
         {
             EnterLobby();
             Server.Push("122", "{\"chip\":64000,\"gold\":900,\"vp\":150}");
-            Assert.True(Until(() => TextAt("Canvas/LobbyView/Header/txtChipUser") == "64,000"));
+            Assert.True(Shows("Canvas/LobbyView/Header/txtChipUser", "64,000"));
             Assert.Equal("900", TextAt("Canvas/LobbyView/Header/txtGoldUser"));
             Server.Push("45", "{\"ivn\":\"kieu_phong#105#4#1#2000#20000#2468\"}");
-            Assert.True(Until(() => TextAt("Canvas/PopupInvited/panel/txtPlayer") == "kieu_phong"));
+            Assert.True(Shows("Canvas/PopupInvited/panel/txtPlayer", "kieu_phong"));
             Do("click Canvas/PopupInvited/panel/btnCancel");
             Assert.Null(Commands.Find("Canvas/PopupInvited/panel"));
             Server.Push("45", "{\"ivn\":\"kieu_phong#105#4#1#2000#90000#2468\"}");
@@ -175,7 +169,7 @@ namespace Game.Tests
 
             Load("WaitingRoom");
             Server.DropAll();
-            Assert.True(Until(() => TextAt(Alert + "txtContent") == "Kết nối chưa ổn định, vui lòng đăng nhập lại"));
+            Assert.True(Shows(Alert + "txtContent", "Kết nối chưa ổn định, vui lòng đăng nhập lại"));
             Do("click " + Alert + "btnOk");
             Assert.True(Scene("LoginScene"));
         }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -28,13 +27,13 @@ namespace Game.Tests
             Do("click " + SignInPanel + "btnParent");
             string name = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
             SignUp(name, "secret1", "secret1");
-            Assert.True(Until(() => TextAt(SignInPanel + "txtErrorSignIn") == "Đăng ký thành công"));
+            Assert.True(Shows(SignInPanel + "txtErrorSignIn", "Đăng ký thành công"));
             Assert.Equal(name, Commands.Find<UnityEngine.UI.InputField>(SignInPanel + "inputUsernameSignIn").text);
             Assert.Equal("secret1", Commands.Find<UnityEngine.UI.InputField>(SignInPanel + "inputPasswordSignIn").text);
 
             Do("click " + SignInPanel + "btnParent");
             SignUp(name, "secret1", "secret1");
-            Assert.True(Until(() => TextAt(SignUpPanel + "txtErrorSignUp") == "Tài khoản đã tồn tại"));
+            Assert.True(Shows(SignUpPanel + "txtErrorSignUp", "Tài khoản đã tồn tại"));
         }
 
         [Fact]
@@ -57,15 +56,15 @@ namespace Game.Tests
                 Do("type " + SignInPanel + "inputUsernameSignIn " + c.name);
                 Do("type " + SignInPanel + "inputPasswordSignIn " + c.pass);
                 Do("click " + SignInPanel + "btnSignIn");
-                Assert.True(Until(() => TextAt(SignInPanel + "txtErrorSignIn") == c.error), c.error);
+                Assert.True(Shows(SignInPanel + "txtErrorSignIn", c.error), c.error);
             }
             Assert.Equal(logins, Server.RestLog.Count(l => l.Contains("users/login")));
 
             Do("click " + SignInPanel + "btnParent");
             SignUp("player02", "123456", "654321");
-            Assert.True(Until(() => TextAt(SignUpPanel + "txtErrorSignUp") == "Xác thực mật khẩu sai"));
+            Assert.True(Shows(SignUpPanel + "txtErrorSignUp", "Xác thực mật khẩu sai"));
             SignUp("player 2", "123456", "123456");
-            Assert.True(Until(() => TextAt(SignUpPanel + "txtErrorSignUp") == "Tài khoản chứa ký tự đặc biệt"));
+            Assert.True(Shows(SignUpPanel + "txtErrorSignUp", "Tài khoản chứa ký tự đặc biệt"));
         }
 
         [Fact]
@@ -75,14 +74,14 @@ namespace Game.Tests
             Do("type " + SignInPanel + "inputUsernameSignIn player01");
             Do("type " + SignInPanel + "inputPasswordSignIn wrong99");
             Do("click " + SignInPanel + "btnSignIn");
-            Assert.True(Until(() => TextAt(SignInPanel + "txtErrorSignIn") == "Tên đăng nhập hoặc mật khẩu không đúng."));
+            Assert.True(Shows(SignInPanel + "txtErrorSignIn", "Tên đăng nhập hoặc mật khẩu không đúng."));
 
             SignIn();
             Assert.Equal(50000, MyInfo.CHIP);
             Assert.Equal("avatar_1.png", MyInfo.AvatarName);
             Assert.NotNull(DataHelper.GetAvatar("avatar_1.png"));
             Assert.NotNull(DataHelper.GetVip(MyInfo.VIPPOINT));
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "HomeScene"));
+            Assert.True(Scene("HomeScene"));
         }
 
         [Fact]
@@ -105,7 +104,7 @@ namespace Game.Tests
             Assert.True(Until(() => Commands.Find("Canvas/PopupFogetPassword/panel") != null));
             Do("type Canvas/PopupFogetPassword/panel/inputEmail me@example.com");
             Do("click Canvas/PopupFogetPassword/panel/btnSend");
-            Assert.True(Until(() => TextAt("Canvas/PopupFogetPassword/panel/txtMessage") == "Mật khẩu mới đã được gửi về email của bạn."));
+            Assert.True(Shows("Canvas/PopupFogetPassword/panel/txtMessage", "Mật khẩu mới đã được gửi về email của bạn."));
             Assert.Contains(Server.RestLog, l => l.Contains("game/forgotpass"));
         }
 
@@ -115,7 +114,7 @@ namespace Game.Tests
             Server.SetRest("/api/v1/game/init", "{\"off\":1}");
             Load("LoginScene");
             Do("click " + SignInPanel + "btnFogetPass");
-            Assert.True(Until(() => TextAt(Alert + "txtContent") == "Máy chủ đang được bảo trì. Vui lòng quay lại sau."));
+            Assert.True(Shows(Alert + "txtContent", "Máy chủ đang được bảo trì. Vui lòng quay lại sau."));
             Assert.Null(Commands.Find("Canvas/PopupFogetPassword/panel"));
             Do("click " + Alert + "btnOk");
             Assert.True(Application.HasQuit);
@@ -148,7 +147,7 @@ namespace Game.Tests
             SignIn();
             Load("LoginScene");
             Server.DropAll();
-            Assert.True(Until(() => TextAt(Alert + "txtContent") == "Kết nối chưa ổn định, vui lòng đăng nhập lại"));
+            Assert.True(Shows(Alert + "txtContent", "Kết nối chưa ổn định, vui lòng đăng nhập lại"));
         }
     }
 }

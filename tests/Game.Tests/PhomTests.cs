@@ -18,21 +18,6 @@ namespace Game.Tests
         // The local hand dealt: set of sevens, run 3-6 of suit 1, then 10 and A of suit 0.
         private const string Dealt = "6_19_32_15_16_17_18_9_0##15_16_17_18#6_19_32##9_0";
 
-        private static string Json(string _json)
-        {
-            return _json.Replace('\'', '"').Replace("@me", MyInfo.SFS_ID.ToString());
-        }
-
-        private static void Push(string _cmd, string _json)
-        {
-            Server.Push(_cmd, Json(_json));
-        }
-
-        private static void Reply(string _cmd, string _json)
-        {
-            Server.SetReplies(_cmd, Json(_json));
-        }
-
         private static string Record(string _id, string _name, long _money)
         {
             return _id + "|u" + _id + "|" + _name + "|" + _money + "|avatar_1.png|false|0|||||||false|0";
@@ -43,21 +28,16 @@ namespace Game.Tests
             return Commands.Find(_path).transform.position;
         }
 
-        private static bool Active(string _path)
-        {
-            return Commands.Find(_path) != null;
-        }
-
         /// <summary>
         /// Signs in and sits at seat 0 of table 7, with Lan (901) at seat 1 and, if asked, Hùng (902) at seat 2.
         /// </summary>
         private static void Enter(bool _withHung = true)
         {
             SignIn();
-            Reply("10", "[{'join':'phom-7','cmd':'10','data':{'rid':7,'bm':1000,'ui':'" + Record("@me", "player01", 50000) + "$"
+            Reply("10", "[{'join':'phom-7','cmd':'10','data':{'rid':7,'bm':1000,'ui':'" + Record("ME", "player01", 50000) + "$"
                 + Record("901", "Lan", 30000) + "$" + (_withHung ? Record("902", "Hùng", 20000) : "") + "$'}}]");
             Load("PhomScene");
-            Assert.True(Until(() => TextAt("Canvas/EnemySlot0/UserName") == "Lan"));
+            Assert.True(Shows("Canvas/EnemySlot0/UserName", "Lan"));
         }
 
         private static void Deal(string _starter = "901")
@@ -80,10 +60,10 @@ namespace Game.Tests
             Assert.False(Active("Canvas/EnemySlot1/UserName"));
 
             Push("6", "{'ui':'" + Record("902", "Hùng", 20000) + "','ps':2}");
-            Assert.True(Until(() => TextAt("Canvas/EnemySlot1/UserName") == "Hùng"));
+            Assert.True(Shows("Canvas/EnemySlot1/UserName", "Hùng"));
             Push("CountDownAtStartGame", "{'SecondsUntilStartGame':10}");
-            Assert.True(Until(() => TextAt("Canvas/statusTextObject/countDownText") == "9"));
-            Assert.True(Until(() => TextAt("Canvas/statusTextObject/countDownText") == "8"));
+            Assert.True(Shows("Canvas/statusTextObject/countDownText", "9"));
+            Assert.True(Shows("Canvas/statusTextObject/countDownText", "8"));
 
             Push("110", "{'uid':901}");
             Assert.True(Until(() => !Active("Canvas/EnemySlot0/UserName")));
@@ -126,7 +106,7 @@ namespace Game.Tests
 
         private static void MyTurn(string _rc = "")
         {
-            Push("20", "{'ua':@me,'rc':'" + _rc + "'}");
+            Push("20", "{'ua':ME,'rc':'" + _rc + "'}");
             Assert.True(Until(() => Active(Buttons + "btnDraw")));
         }
 
@@ -148,7 +128,7 @@ namespace Game.Tests
         public void TappedCardsRiseAndANewMeldCanBeChosen()
         {
             Enter();
-            Deal("@me");
+            Deal("ME");
             Assert.True(Active(Buttons + "btnDiscard"));
             Click(Hand + "Card9", () => Raised(9));
             Click(Hand + "Card9", () => !Raised(9));
@@ -171,16 +151,16 @@ namespace Game.Tests
         {
             Enter();
             Deal();
-            Reply("22", "[{'cmd':'22','data':{'uid':@me,'buid':902,'c':45,'gr':1,'cb':'6_19_32_45_15_16_17_18_9_0##15_16_17_18#6_19_32_45##9_0'}}]");
-            Reply("21", "[{'cmd':'21','data':{'uid':@me,'c':3,'cb':'6_19_32_45_15_16_17_18_9_3##15_16_17_18#6_19_32_45##9_3'}},"
-                + "{'cmd':'21','data':{'uid':@me,'c':25,'cb':'6_19_32_45_15_16_17_18_9_25##15_16_17_18#6_19_32_45##9_25'}},"
-                + "{'cmd':'21','data':{'uid':@me,'c':26,'cb':'6_19_32_45_15_16_17_18_9_26##15_16_17_18#6_19_32_45##9_26'}}]");
+            Reply("22", "[{'cmd':'22','data':{'uid':ME,'buid':902,'c':45,'gr':1,'cb':'6_19_32_45_15_16_17_18_9_0##15_16_17_18#6_19_32_45##9_0'}}]");
+            Reply("21", "[{'cmd':'21','data':{'uid':ME,'c':3,'cb':'6_19_32_45_15_16_17_18_9_3##15_16_17_18#6_19_32_45##9_3'}},"
+                + "{'cmd':'21','data':{'uid':ME,'c':25,'cb':'6_19_32_45_15_16_17_18_9_25##15_16_17_18#6_19_32_45##9_25'}},"
+                + "{'cmd':'21','data':{'uid':ME,'c':26,'cb':'6_19_32_45_15_16_17_18_9_26##15_16_17_18#6_19_32_45##9_26'}}]");
             string after = "6_19_32_45_15_16_17_18_9##15_16_17_18#6_19_32_45##9";
-            Reply("23", "[[{'cmd':'23','data':{'uid':@me,'c':0,'cb':'" + after + "'}},{'cmd':'20','data':{'ua':901}}],"
-                + "[{'cmd':'23','data':{'uid':@me,'c':3,'cb':'" + after + "'}},{'cmd':'20','data':{'ua':901}}],"
-                + "[{'cmd':'23','data':{'uid':@me,'c':25,'cb':'" + after + "'}},{'cmd':'20','data':{'ua':901}}],{'cmd':'23','data':{'uid':@me,'c':9,'cb':''}}]");
-            Reply("24", "[{'cmd':'24','data':{'uid':@me,'ld':'6_19_32_45_15_16_17_18##15_16_17_18#6_19_32_45##','cb':'9_26#####9_26','rs':'26'}}]");
-            Reply("25", "[{'cmd':'25','data':{'uid':@me,'sg':'901;;26;;26_27_28_29','cb':'9#####9','rs':''}}]");
+            Reply("23", "[[{'cmd':'23','data':{'uid':ME,'c':0,'cb':'" + after + "'}},{'cmd':'20','data':{'ua':901}}],"
+                + "[{'cmd':'23','data':{'uid':ME,'c':3,'cb':'" + after + "'}},{'cmd':'20','data':{'ua':901}}],"
+                + "[{'cmd':'23','data':{'uid':ME,'c':25,'cb':'" + after + "'}},{'cmd':'20','data':{'ua':901}}],{'cmd':'23','data':{'uid':ME,'c':9,'cb':''}}]");
+            Reply("24", "[{'cmd':'24','data':{'uid':ME,'ld':'6_19_32_45_15_16_17_18##15_16_17_18#6_19_32_45##','cb':'9_26#####9_26','rs':'26'}}]");
+            Reply("25", "[{'cmd':'25','data':{'uid':ME,'sg':'901;;26;;26_27_28_29','cb':'9#####9','rs':''}}]");
 
             // Hùng discards a seven: the three sevens in hand are raised to eat it.
             Push("23", "{'uid':902,'c':45}");
@@ -236,12 +216,12 @@ namespace Game.Tests
             Assert.True(Until(() => Active("Canvas/Deck/SingleCardBack(Clone)")));
             Assert.True(Until(() => !Active("Canvas/Deck/SingleCardBack(Clone)")));
             Push("22", "{'uid':902,'buid':901,'c':24,'gr':1}");
-            Assert.True(Until(() => TextAt("Canvas/EnemySlot1/StatusText") == "Ăn lần 1"));
+            Assert.True(Shows("Canvas/EnemySlot1/StatusText", "Ăn lần 1"));
             Assert.Equal("Bị ăn lần 1", TextAt("Canvas/EnemySlot0/StatusText"));
             Assert.True(Active("Canvas/EnemySlot1/EatenZone/Card24") && !Active("Canvas/EnemySlot0/DiscardZone/Card24"));
             Push("23", "{'uid':901,'c':38}");
             Push("22", "{'uid':902,'buid':901,'c':38,'gr':4}");
-            Assert.True(Until(() => TextAt("Canvas/EnemySlot1/StatusText") == "Ăn chốt"));
+            Assert.True(Shows("Canvas/EnemySlot1/StatusText", "Ăn chốt"));
             Assert.Equal("Bị ăn chốt", TextAt("Canvas/EnemySlot0/StatusText"));
             Assert.Equal(2, Commands.Find("Canvas/EnemySlot1/EatenZone").transform.childCount);
             // Hùng, opposite, lays down a set of eights and a run 2-3-4 of suit 2, each centred on its zone.
@@ -250,7 +230,7 @@ namespace Game.Tests
             Do("wait 0.3");
             Assert.Equal(new Vector3(80, 200, 0), Pos("Canvas/EnemySlot1/UpperLayDownZone/Card20"));
             Assert.Equal(new Vector3(40, 150, 0), Pos("Canvas/EnemySlot1/LowerLayDownZone/Card27"));
-            Assert.True(Until(() => TextAt("Canvas/EnemySlot1/StatusText") == ""));
+            Assert.True(Shows("Canvas/EnemySlot1/StatusText", ""));
         }
 
         [Fact]
@@ -258,10 +238,10 @@ namespace Game.Tests
         {
             Enter();
             Deal();
-            Push("15", "{'sl':'@me|u1|player01|52000|avatar_1.png|true|2000|9|9#####9|0_3_25|45|6_19_32_45|15_16_17_18|false|0"
+            Push("15", "{'sl':'ME|u1|player01|52000|avatar_1.png|true|2000|9|9#####9|0_3_25|45|6_19_32_45|15_16_17_18|false|0"
                 + "$901|u901|Lan|29500|avatar_1.png|false|-500|10|14_36#####14_36|24_38_1_4||7_20_33|26_27_28_29|false|120"
                 + "$902|u902|Hùng|18500|avatar_1.png|false|-1500|2|2_8_23_31_40_43_47_49_35#####2_8_23_31_40_43_47_49_35|12_50_41||||false|0'}");
-            Assert.True(Until(() => TextAt("Canvas/PlayerSlot/Score") == "10 điểm"));
+            Assert.True(Shows("Canvas/PlayerSlot/Score", "10 điểm"));
             Image badge = Commands.Find("Canvas/PlayerSlot/EndGameImage").GetComponent<Image>();
             Assert.Equal("EndGame0", badge.sprite.name);
             Assert.Equal(new Vector3(1.52f, 1.52f, 1.52f), badge.transform.localScale);
@@ -304,7 +284,7 @@ namespace Game.Tests
             Assert.StartsWith("Ván đánh chưa kết thúc", TextAt("Canvas/PopupFull/panel/txtContent"));
             Click("Canvas/PopupFull/panel/btnCancel", () => !Active("Canvas/PopupFull/panel"));
             Assert.DoesNotContain(Server.Received, r => r.Cmd == "110");
-            Reply("110", "[{'cmd':'110','data':{'uid':@me}}]");
+            Reply("110", "[{'cmd':'110','data':{'uid':ME}}]");
             Do("click Canvas/btnExit");
             Click("Canvas/PopupFull/panel/btnOk", () => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "WaitingRoom");
             Assert.Contains("\"gid\":4", Server.Received.Last(r => r.Cmd == "5").Params);
@@ -361,7 +341,7 @@ namespace Game.Tests
             Assert.Equal("30_12_13", PhomUtil.ConvertCardCodesToCardIds("52,130,11"));
             Assert.Equal("50", PhomUtil.ConvertCardCodeToCardId("123"));
 
-            List<PhomSlot> slots = PhomUtil.ConvertStringToSlots("@me|u|Nam|1500|a1|True|500|9|0_1_2_20#0_1_2####20|33_46||||False|3$$8|u8|Lan|200|a2|false|-300|6||||||true|0".Replace("@me", MyInfo.SFS_ID.ToString()));
+            List<PhomSlot> slots = PhomUtil.ConvertStringToSlots("ME|u|Nam|1500|a1|True|500|9|0_1_2_20#0_1_2####20|33_46||||False|3$$8|u8|Lan|200|a2|false|-300|6||||||true|0".Replace("ME", MyInfo.SFS_ID.ToString()));
             Assert.Equal(2, slots.Count);
             Assert.IsType<PhomPlayerSlot>(slots[0]);
             Assert.True(slots[0].IsWin && slots[0].GoldInfo == 1500 && slots[0].ChangedMoneyInfo == 500 && slots[0].VipPoint == 3);

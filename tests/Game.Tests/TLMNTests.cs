@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -26,7 +25,7 @@ namespace Game.Tests
             string join = _join == null ? "" : "\"join\":\"" + _join + "\",";
             Server.SetReplies("10", "[{\"cmd\":\"10\"," + join + "\"data\":{\"rid\":12,\"h\":1,\"bm\":1000,\"ui\":\"" + ui + "\"}}]");
             Load("TLMNScene");
-            Assert.True(Until(() => TextAt("Canvas/Table/roomIdText") == "Bàn số: 12"));
+            Assert.True(Shows("Canvas/Table/roomIdText", "Bàn số: 12"));
         }
 
         /// <summary>
@@ -37,16 +36,6 @@ namespace Game.Tests
             Push("8", "{'ifg':" + (_firstGame ? "true" : "false") + ",'cl':'40_2_26_16_44_6_30_45_21_10_35_50_25','ua':" + _firstPlayer + "}");
             Assert.True(Until(() => Group("Canvas/Player/cardGroup").childCount == 13 && Commands.Find("Canvas/Table/cardBack") == null));
             Commands.Run(0.2f);
-        }
-
-        private static void Push(string _cmd, string _json)
-        {
-            Server.Push(_cmd, _json.Replace('\'', '"').Replace("ME", Me.ToString()));
-        }
-
-        private static void Reply(string _cmd, string _json)
-        {
-            Server.SetReplies(_cmd, _json.Replace('\'', '"').Replace("ME", Me.ToString()));
         }
 
         private static List<string> Sent(string _cmd)
@@ -62,11 +51,6 @@ namespace Game.Tests
         private static string Ids(string _path)
         {
             return string.Join(",", Group(_path).Cast<Transform>().Select(t => t.GetComponent<Card>().Id));
-        }
-
-        private static bool Shown(string _path)
-        {
-            return Commands.Find(_path) != null;
         }
 
         private static string Sprite(string _path)
@@ -92,16 +76,16 @@ namespace Game.Tests
             Assert.Equal("Lan", TextAt("Canvas/Enemies/Enemy2/enemyInfo/displayName"));
             Assert.Equal("120,000", TextAt("Canvas/Enemies/Enemy2/enemyInfo/gold"));
             Assert.EndsWith("avatar_2.png", Sprite("Canvas/Enemies/Enemy2/avatar"));
-            Assert.False(Shown("Canvas/Enemies/Enemy3/enemyInfo"));
+            Assert.False(Active("Canvas/Enemies/Enemy3/enemyInfo"));
             Assert.Equal("inviteIcon", Sprite("Canvas/Enemies/Enemy3/avatar"));
 
             Push("6", "{'ui':'22#1022#Mai#60000#avatar_4.png#0','ps':1}");
-            Assert.True(Until(() => TextAt("Canvas/Enemies/Enemy3/enemyInfo/displayName") == "Mai"));
+            Assert.True(Shows("Canvas/Enemies/Enemy3/enemyInfo/displayName", "Mai"));
             Push("CountDownAtStartGame", "{'SecondsUntilStartGame':10}");
-            Assert.True(Until(() => TextAt("Canvas/Table/statusTextObject/countDownText") == "9"));
+            Assert.True(Shows("Canvas/Table/statusTextObject/countDownText", "9"));
             Assert.True(Until(() => TextAt("Canvas/Table/statusTextObject/countDownText") == "7", 3));
             Push("110", "{'uid':22}");
-            Assert.True(Until(() => !Shown("Canvas/Enemies/Enemy3/enemyInfo")));
+            Assert.True(Until(() => !Active("Canvas/Enemies/Enemy3/enemyInfo")));
             Assert.Equal("inviteIcon", Sprite("Canvas/Enemies/Enemy3/avatar"));
         }
 
@@ -111,9 +95,9 @@ namespace Game.Tests
             Enter();
             Deal(true, Me);
             Assert.Equal("2,16,30,44,6,45,21,35,10,50,25,26,40", Ids("Canvas/Player/cardGroup"));
-            Assert.True(Shown("Canvas/Player/timerBackground"));
-            Assert.True(Shown("Canvas/Player/buttonsGroup/btnSendCard"));
-            Assert.False(Shown("Canvas/Player/buttonsGroup/passBtn"));
+            Assert.True(Active("Canvas/Player/timerBackground"));
+            Assert.True(Active("Canvas/Player/buttonsGroup/btnSendCard"));
+            Assert.False(Active("Canvas/Player/buttonsGroup/passBtn"));
 
             Do("click Canvas/Player/buttonsGroup/btnSendCard");
             Assert.Equal("Vui lòng chọn bài", TextAt("Canvas/PopupAlert/panel/panelNoti/txtNoti"));
@@ -121,7 +105,7 @@ namespace Game.Tests
             Assert.Equal(27.1f, CardY(6));
             Do("click Canvas/Player/cardGroup/Card(Clone)#6");
             Assert.Equal(-2.9f, CardY(6));
-            Assert.False(Shown("Canvas/Player/quickUnselectBtn"));
+            Assert.False(Active("Canvas/Player/quickUnselectBtn"));
             // The first game opens with the 3♠.
             Do("click Canvas/Player/cardGroup/Card(Clone)#6");
             Do("click Canvas/Player/buttonsGroup/btnSendCard");
@@ -137,27 +121,27 @@ namespace Game.Tests
             Assert.Equal("{\"cl\":[2,16,30,44],\"t\":3}", Sent("12")[0]);
             Assert.True(Until(() => Ids("Canvas/Table/sentCardObject") == "2,16,30,44"));
             Assert.Equal(9, Group("Canvas/Player/cardGroup").childCount);
-            Assert.True(Shown("Canvas/Enemies/Enemy1/timerBackground"));
+            Assert.True(Active("Canvas/Enemies/Enemy1/timerBackground"));
             Push("12", "{'cl':[42,17,31,32],'t':3,'uid':21,'ua':23,'nr':false}");
             Push("13", "{'puid':23,'ua':ME,'nr':false}");
-            Assert.True(Until(() => Shown("Canvas/Player/buttonsGroup/passBtn")));
+            Assert.True(Until(() => Active("Canvas/Player/buttonsGroup/passBtn")));
             Assert.Equal("2,16,30,44", Ids("Canvas/Table/sentCardBefore"));
             Assert.Equal("42,17,31,32", Ids("Canvas/Table/sentCardObject"));
 
             Reply("13", "[{'cmd':'13','data':{'puid':ME,'ua':21,'nr':true}}]");
             Do("click Canvas/Player/buttonsGroup/passBtn");
-            Assert.True(Until(() => Shown("Canvas/Enemies/Enemy1/timerBackground")));
+            Assert.True(Until(() => Active("Canvas/Enemies/Enemy1/timerBackground")));
             Assert.Single(Sent("13"));
             Push("12", "{'cl':[7],'t':0,'uid':21,'ua':23,'nr':false}");
             Push("12", "{'cl':[9],'t':0,'uid':23,'ua':ME,'nr':false}");
-            Assert.True(Until(() => Shown("Canvas/Player/buttonsGroup/passBtn")));
+            Assert.True(Until(() => Active("Canvas/Player/buttonsGroup/passBtn")));
             Do("click Canvas/Player/cardGroup/Card(Clone)#8");
             Do("click Canvas/Player/buttonsGroup/btnSendCard");
             Assert.True(Until(() => Ids("Canvas/Table/sentCardObject") == "40"));
             Assert.Equal("{\"cl\":[40],\"t\":0}", Sent("12")[1]);
             Push("13", "{'puid':21,'ua':23,'nr':false}");
             Push("12", "{'cl':[8,47,22,48,23,36],'t':5,'uid':23,'ua':ME,'nr':false,'wsc':'23#5000#ME#-5000'}");
-            Assert.True(Until(() => TextAt("Canvas/Player/moneyText") == "-5,000"));
+            Assert.True(Shows("Canvas/Player/moneyText", "-5,000"));
             Assert.Equal("45,000", TextAt("Canvas/Player/gold"));
             Assert.Equal("+5,000", TextAt("Canvas/Enemies/Enemy3/moneyText"));
             Assert.Equal("85,000", TextAt("Canvas/Enemies/Enemy3/enemyInfo/gold"));
@@ -186,15 +170,15 @@ namespace Game.Tests
         {
             Enter();
             Deal(false, 21);
-            Assert.False(Shown("Canvas/Player/buttonsGroup"));
+            Assert.False(Active("Canvas/Player/buttonsGroup"));
             Push("119", "{}");
             Push("120", "{'ti':5}");
-            Assert.True(Until(() => TextAt("Canvas/Table/waitingFourPairText") == "Chờ cướp lượt...\n5"));
-            Assert.True(Shown("Canvas/Player/buttonsGroup/btnSendCard"));
-            Assert.False(Shown("Canvas/Player/buttonsGroup/passBtn"));
+            Assert.True(Shows("Canvas/Table/waitingFourPairText", "Chờ cướp lượt...\n5"));
+            Assert.True(Active("Canvas/Player/buttonsGroup/btnSendCard"));
+            Assert.False(Active("Canvas/Player/buttonsGroup/passBtn"));
             Push("14", "{'nr':false,'ua':ME}");
-            Assert.True(Until(() => Shown("Canvas/Player/buttonsGroup/passBtn")));
-            Assert.True(Shown("Canvas/Player/timerBackground"));
+            Assert.True(Until(() => Active("Canvas/Player/buttonsGroup/passBtn")));
+            Assert.True(Active("Canvas/Player/timerBackground"));
 
             Push("117", "{'uid':ME}");
             Assert.True(Until(() => Sprite("Canvas/Player/rankImage") == "Bet"));
@@ -210,7 +194,7 @@ namespace Game.Tests
             Enter();
             Reply("110", "[{'cmd':'110','data':{'uid':ME}}]");
             Do("click Canvas/btnExit");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "WaitingRoom"));
+            Assert.True(Scene("WaitingRoom"));
             Assert.Single(Sent("110"));
             Assert.Equal("{\"gid\":5}", Sent("5")[0]);
             Assert.Equal(5, GameHelper.currentGid);
@@ -225,16 +209,16 @@ namespace Game.Tests
             Do("click Canvas/btnExit");
             Assert.Equal("Thoát", TextAt("Canvas/PopupFull/panel/txtTitle"));
             Do("click Canvas/PopupFull/panel/btnCancel");
-            Assert.False(Shown("Canvas/PopupFull/panel"));
+            Assert.False(Active("Canvas/PopupFull/panel"));
             Do("click Canvas/btnExit");
             Do("click Canvas/PopupFull/panel/btnOk");
             Assert.True(Until(() => Sent("110").Count == 1));
 
             Push("46", "{'ul':[21,ME]}");
-            Assert.True(Until(() => TextAt("Canvas/PopupAlert/panel/panelAlert/txtContent") == "Bạn bị mời ra khỏi bàn vì không đủ tiền, vui lòng nạp thêm!"));
-            Assert.False(Shown("Canvas/Enemies/Enemy1/enemyInfo"));
+            Assert.True(Shows("Canvas/PopupAlert/panel/panelAlert/txtContent", "Bạn bị mời ra khỏi bàn vì không đủ tiền, vui lòng nạp thêm!"));
+            Assert.False(Active("Canvas/Enemies/Enemy1/enemyInfo"));
             Do("click Canvas/PopupAlert/panel/panelAlert/btnOk");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "WaitingRoom"));
+            Assert.True(Scene("WaitingRoom"));
             Assert.Equal("{\"gid\":5}", Sent("5")[0]);
         }
 
@@ -246,7 +230,7 @@ namespace Game.Tests
             Assert.Empty(Sent("44"));
             Do("click Canvas/Enemies/Enemy2/avatar");
             string row = "Canvas/PopupInvite/panel/trsfItemParent/objItemPlayer(Clone)#1";
-            Assert.True(Until(() => Shown(row)));
+            Assert.True(Until(() => Active(row)));
             Assert.Equal("Thảo", TextAt(row + "/txtName"));
             Assert.Equal("90,000", TextAt(row + "/txtChip"));
             Assert.EndsWith("avatar_4.png", Sprite(row + "/imgAvatar"));
@@ -254,11 +238,11 @@ namespace Game.Tests
             Assert.True(Until(() => Sent("45").Count == 1));
             Assert.Equal("{\"uid\":32}", Sent("45")[0]);
             Commands.Run(0.1f);
-            Assert.False(Shown(row));
+            Assert.False(Active(row));
             Do("click Canvas/PopupInvite/panel/btnClose");
-            Assert.False(Shown("Canvas/PopupInvite/panel"));
+            Assert.False(Active("Canvas/PopupInvite/panel"));
             Do("click Canvas/btnInvite");
-            Assert.True(Until(() => Sent("44").Count == 2 && Shown(row)));
+            Assert.True(Until(() => Sent("44").Count == 2 && Active(row)));
         }
 
         [Fact]
@@ -271,25 +255,25 @@ namespace Game.Tests
             Do("click Canvas/PopupChat/btnChat");
             Do("toggle Canvas/PopupChat/popupChat/tabs/toggleQuick on");
             Do("click Canvas/PopupChat/popupChat/panelQuick/trsfQuickParent/Quick1");
-            Assert.True(Until(() => TextAt("Canvas/Player/txtChat") == "Thua đi cưng!"));
+            Assert.True(Shows("Canvas/Player/txtChat", "Thua đi cưng!"));
             Do("click Canvas/PopupChat/btnChat");
             Do("type Canvas/PopupChat/popupChat/inputChat Chào cả nhà");
             Do("click Canvas/PopupChat/popupChat/btnSendChat");
-            Assert.True(Until(() => TextAt("Canvas/Player/txtChat") == "Chào cả nhà"));
-            Assert.False(Shown("Canvas/PopupChat/popupChat"));
+            Assert.True(Shows("Canvas/Player/txtChat", "Chào cả nhà"));
+            Assert.False(Active("Canvas/PopupChat/popupChat"));
             Server.Public("23#2#Nhanh lên");
-            Assert.True(Until(() => TextAt("Canvas/Enemies/Enemy3/txtChat") == "Nhanh lên"));
+            Assert.True(Shows("Canvas/Enemies/Enemy3/txtChat", "Nhanh lên"));
 
             Do("click Canvas/PopupModule/btnModule");
             Do("click Canvas/PopupModule/panel/btnSound");
-            Assert.True(Shown("Canvas/PopupModule/panel/btnSound/SoundOff"));
+            Assert.True(Active("Canvas/PopupModule/panel/btnSound/SoundOff"));
             Assert.False(SettingHelper.SOUND.ENABLE);
             Do("click Canvas/PopupModule/panel/btnInvited");
-            Assert.True(Shown("Canvas/PopupModule/panel/btnInvited/InvitedOn"));
+            Assert.True(Active("Canvas/PopupModule/panel/btnInvited/InvitedOn"));
             Assert.False(SettingHelper.Instance.INVITED);
             Do("click Canvas/PopupModule/panel/btnClose");
-            Assert.False(Shown("Canvas/PopupModule/panel"));
-            Assert.True(Until(() => Shown("Canvas/PopupModule/wifi1") && Shown("Canvas/PopupModule/wifi2"), 6));
+            Assert.False(Active("Canvas/PopupModule/panel"));
+            Assert.True(Until(() => Active("Canvas/PopupModule/wifi1") && Active("Canvas/PopupModule/wifi2"), 6));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Game.Tests
             Server.SetReplies("10", "{\"cmd\":\"10\",\"data\":{\"chip\":43000,\"bd\":\"" + _bd + "\",\"ct\":" + _ct + "}}");
             int sent = Server.Received.Count;
             Load("TaiXiuScene");
-            Assert.True(Until(() => TextAt("Canvas/Player/PlayerChip") == "43,000"));
+            Assert.True(Shows("Canvas/Player/PlayerChip", "43,000"));
             return sent;
         }
 
@@ -29,11 +29,6 @@ namespace Game.Tests
         private static string[] Sent(int _from, string _cmd)
         {
             return Server.Received.Skip(_from).Where(r => r.Cmd == _cmd).Select(r => r.Params).ToArray();
-        }
-
-        private static bool Active(string _path)
-        {
-            return Commands.Find(_path) != null;
         }
 
         private static void RollAndResult(string _dice, string _result)
@@ -106,9 +101,9 @@ namespace Game.Tests
             foreach (string place in new[] { "Mat3", "Mat5", "Mat6", "Tong14" })
                 Assert.True(Active("Canvas/Table/" + place + "/Highlight"), place);
             Assert.False(Active("Canvas/Table/Xiu/Highlight"));
-            Assert.True(Until(() => TextAt("Canvas/Player/WinMoney") == "2,000"));
+            Assert.True(Shows("Canvas/Player/WinMoney", "2,000"));
 
-            Assert.True(Until(() => TextAt("Canvas/Player/PlayerChip") == "44,000"));
+            Assert.True(Shows("Canvas/Player/PlayerChip", "44,000"));
             Assert.False(Active("Canvas/Table/Tai/Highlight"));
             Assert.Empty(Chips("Tai"));
             Assert.True(Active("Canvas/Timer"));
@@ -130,7 +125,7 @@ namespace Game.Tests
             Assert.False(Active("Canvas/History/HistoryPopupPanel"));
             Assert.Empty(Sent(sent, "110"));
             Do("click Canvas/btnExit");
-            Assert.True(Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "HomeScene"));
+            Assert.True(Scene("HomeScene"));
             Assert.Single(Sent(sent, "110"));
             Assert.Equal(44000, MyInfo.CHIP);
         }

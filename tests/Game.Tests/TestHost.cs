@@ -61,6 +61,39 @@ namespace Game.Tests
             return txt == null ? null : txt.text;
         }
 
+        protected static bool Active(string _path)
+        {
+            return Commands.Find(_path) != null;
+        }
+
+        protected static bool Scene(string _name)
+        {
+            return Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == _name);
+        }
+
+        protected static bool Shows(string _path, string _text)
+        {
+            return Until(() => TextAt(_path) == _text);
+        }
+
+        /// <summary>
+        /// JSON written with ' for " and ME for the local player's SmartFox id.
+        /// </summary>
+        protected static string Json(string _json)
+        {
+            return _json.Replace('\'', '"').Replace("ME", MyInfo.SFS_ID.ToString());
+        }
+
+        protected static void Push(string _cmd, string _json)
+        {
+            Server.Push(_cmd, Json(_json));
+        }
+
+        protected static void Reply(string _cmd, string _json)
+        {
+            Server.SetReplies(_cmd, Json(_json));
+        }
+
         protected static bool Until(Func<bool> _condition, float _seconds = 10f)
         {
             return Commands.RunUntil(_condition, _seconds);

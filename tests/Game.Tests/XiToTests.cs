@@ -12,30 +12,15 @@ namespace Game.Tests
         private const string V = "Canvas/View/", A = "Canvas/View/objActions/", S = "Canvas/Players/Player", Pick = "Canvas/CardView/objPickCard/";
         private const string Lan = "1002#u502#Lan#98000#avatar_2.png#0#3";
 
-        // Packets in a compact form: ' for ", ME for the local player's SmartFox id.
-        private static string J(string _json)
-        {
-            return _json.Replace('\'', '"').Replace("ME", MyInfo.SFS_ID.ToString());
-        }
-
         private static string Pk(string _cmd, string _data)
         {
             return "{'cmd':'" + _cmd + "','data':" + _data + "}";
         }
 
-        private static void Reply(string _cmd, params string[] _packets)
+        // The packets of one reply, each in Json's compact form.
+        private static void ReplyPackets(string _cmd, params string[] _packets)
         {
-            Server.SetReplies(_cmd, J("[[" + string.Join(",", _packets) + "]]"));
-        }
-
-        private static void Push(string _cmd, string _data)
-        {
-            Server.Push(_cmd, J(_data));
-        }
-
-        private static bool On(string _path)
-        {
-            return Commands.Find(_path) != null;
+            Server.SetReplies(_cmd, Json("[[" + string.Join(",", _packets) + "]]"));
         }
 
         private static string Sent(string _cmd)
@@ -56,7 +41,7 @@ namespace Game.Tests
             {
                 string slot = "Canvas/CardView/HandCards" + _seat + "/Card" + i;
                 Image img = Commands.Find<Image>(slot);
-                slots.Add(img == null ? "-" : (img.sprite == null ? "?" : img.sprite.name.Substring(18)) + (On(slot + "/imgBack") ? "*" : "") + (On(slot + "/imgDark") ? "~" : ""));
+                slots.Add(img == null ? "-" : (img.sprite == null ? "?" : img.sprite.name.Substring(18)) + (Active(slot + "/imgBack") ? "*" : "") + (Active(slot + "/imgDark") ? "~" : ""));
             }
             return string.Join(" ", slots);
         }
@@ -66,9 +51,9 @@ namespace Game.Tests
         {
             SignIn();
             GameHelper.currentGid = 1;
-            Reply("10", "{'cmd':'10','join':'t12','data':{'rid':12,'h':ME,'bm':1000,'ui':'" + _ui + "'}}");
+            ReplyPackets("10", "{'cmd':'10','join':'t12','data':{'rid':12,'h':ME,'bm':1000,'ui':'" + _ui + "'}}");
             Load("XiToScene");
-            Assert.True(Until(() => TextAt(S + "0/objInfo/txtName") == "player01"));
+            Assert.True(Shows(S + "0/objInfo/txtName", "player01"));
         }
 
         // The server starts a hand of the local player (K♠ K♦) and Lan, who opens A♣; the player opens K♠.
@@ -76,8 +61,8 @@ namespace Game.Tests
         {
             Push("8", "{'ul':'ME#1002','cl':'12,38'}");
             Push("111", "{'uid':1002,'cid':13}");
-            Assert.True(Until(() => On(Pick + "btnPickCard0")));
-            Reply("111", Pk("111", "{'uid':ME,'cid':12}"));
+            Assert.True(Until(() => Active(Pick + "btnPickCard0")));
+            ReplyPackets("111", Pk("111", "{'uid':ME,'cid':12}"));
             Click(Pick + "btnPickCard0");
             Assert.True(Until(() => Cards(0) == "K♦~ K♠ - - -"));
         }
@@ -91,19 +76,19 @@ namespace Game.Tests
             Assert.Equal("Đang chờ ván mới bắt đầu.", TextAt(V + "txtTableState"));
             Assert.Equal("50,000", TextAt(S + "0/objInfo/txtChip"));
             Assert.Equal("Lan", TextAt(S + "4/objInfo/txtName"));
-            Assert.True(On(V + "btnStartGame"));
+            Assert.True(Active(V + "btnStartGame"));
 
             Push("CountDownAtStartGame", "{'SecondsUntilStartGame':15}");
-            Assert.True(Until(() => TextAt("Canvas/CountDown/txtTime") == "13"));
+            Assert.True(Shows("Canvas/CountDown/txtTime", "13"));
             Push("6", "{'ui':'1003#u503#Minh#40000#avatar_3.png#5','ps':0}");
-            Assert.True(Until(() => TextAt(S + "3/objInfo/txtName") == "Minh"));
+            Assert.True(Shows(S + "3/objInfo/txtName", "Minh"));
             Push("110", "{'uid':1002,'h':1003}");
-            Assert.True(Until(() => !On(S + "4/objInfo")));
-            Assert.False(On(V + "btnStartGame"));
-            Assert.True(On("Canvas/CountDown/txtTime"));
+            Assert.True(Until(() => !Active(S + "4/objInfo")));
+            Assert.False(Active(V + "btnStartGame"));
+            Assert.True(Active("Canvas/CountDown/txtTime"));
 
             Push("10", "{'rid':12,'h':1003,'bm':1000,'ui':'$1003#u503#Minh#40000#avatar_3.png#1#5$ME#100001#player01#50000#avatar_1.png#0#0$$'}");
-            Assert.True(Until(() => TextAt(V + "txtTableState") == "Bàn đang chơi, vui lòng chờ giây lát."));
+            Assert.True(Shows(V + "txtTableState", "Bàn đang chơi, vui lòng chờ giây lát."));
             Assert.Equal("Minh", TextAt(S + "4/objInfo/txtName"));
         }
 
@@ -111,24 +96,24 @@ namespace Game.Tests
         public void HostStartsAndPicksTheCardToOpen()
         {
             Enter();
-            Reply("8", Pk("8", "{'ul':'ME#1002','cl':'12,38'}"), Pk("111", "{'uid':1002,'cid':13}"));
+            ReplyPackets("8", Pk("8", "{'ul':'ME#1002','cl':'12,38'}"), Pk("111", "{'uid':1002,'cid':13}"));
             Click(V + "btnStartGame");
-            Assert.True(Until(() => On(Pick + "btnPickCard0")));
+            Assert.True(Until(() => Active(Pick + "btnPickCard0")));
             Assert.Equal("{}", Sent("8"));
             Assert.Equal("Tổng cược: 2,000", TextAt(V + "objBetGame/txtBetTotal"));
             Assert.Equal("49,000", TextAt(S + "0/objInfo/txtChip"));
             Assert.Equal("97,000", TextAt(S + "1/objInfo/txtChip"));
-            Assert.False(On(V + "btnStartGame") || On(V + "txtTableState"));
+            Assert.False(Active(V + "btnStartGame") || Active(V + "txtTableState"));
             Assert.Equal("Images/XiTo/Cards/K♦", Commands.Find<Image>(Pick + "btnPickCard1").sprite.name);
             Assert.Equal("10", TextAt(Pick + "CountDownPickCard/txtTime"));
             Assert.Equal("K♠* K♦* - - -", Cards(0));
             Assert.True(Until(() => Cards(1) == "A♠* A♣ - - -"));
-            Assert.True(Until(() => !On(Pick + "CountDownPickCard"), 11));
-            Assert.True(On(Pick + "btnPickCard0"));
+            Assert.True(Until(() => !Active(Pick + "CountDownPickCard"), 11));
+            Assert.True(Active(Pick + "btnPickCard0"));
 
-            Reply("111", Pk("111", "{'uid':ME,'cid':12}"));
+            ReplyPackets("111", Pk("111", "{'uid':ME,'cid':12}"));
             Click(Pick + "btnPickCard0");
-            Assert.True(Until(() => !On(Pick + "btnPickCard0")));
+            Assert.True(Until(() => !Active(Pick + "btnPickCard0")));
             Assert.Equal("{\"cid\":12}", Sent("111"));
             Assert.Equal("K♦~ K♠ - - -", Cards(0));
         }
@@ -142,65 +127,65 @@ namespace Game.Tests
             Assert.True(Until(() => Cards(1) == "A♠* A♣ 10♥ - -"));
             Assert.Equal("K♦~ K♠ K♥ - -", Cards(0));
             Assert.Equal("10", TextAt(S + "0/objInfo/imgTimer/txtTimer"));
-            Assert.True(On(A + "btnCheck") && On(A + "btnRaise") && !On(A + "btnCall"));
+            Assert.True(Active(A + "btnCheck") && Active(A + "btnRaise") && !Active(A + "btnCall"));
             Click(A + "btnRaiseUp");
-            Assert.False(On(A + "objRaiseParent/btnRaisePart4"));
+            Assert.False(Active(A + "objRaiseParent/btnRaisePart4"));
 
-            Reply("113", Pk("113", "{'uid':ME,'auid':1002}"), Pk("112", "{'uid':1002,'auid':ME,'i':2,'bm':2000,'ttb':4000}"));
+            ReplyPackets("113", Pk("113", "{'uid':ME,'auid':1002}"), Pk("112", "{'uid':1002,'auid':ME,'i':2,'bm':2000,'ttb':4000}"));
             Click(A + "btnCheck");
-            Assert.True(Until(() => TextAt(S + "1/objInfo/txtAction") == "Tố x2"));
+            Assert.True(Shows(S + "1/objInfo/txtAction", "Tố x2"));
             Assert.Equal("Nhường tố", TextAt(S + "0/objInfo/txtAction"));
             Assert.Equal("95,000", TextAt(S + "1/objInfo/txtChip"));
             Assert.Equal("Cược: 2,000", TextAt(V + "objBetGame/txtBetCurrent"));
-            Assert.True(On(A + "btnCall") && !On(A + "btnCheck") && !On(A + "objRaiseParent"));
+            Assert.True(Active(A + "btnCall") && !Active(A + "btnCheck") && !Active(A + "objRaiseParent"));
             Assert.False(Commands.Find<Button>(A + "btnRaise").interactable);
 
-            Server.SetReplies("112", J("[" + Pk("112", "{'uid':ME,'auid':-1,'i':1,'bm':2000,'ttb':6000}")
+            Server.SetReplies("112", Json("[" + Pk("112", "{'uid':ME,'auid':-1,'i':1,'bm':2000,'ttb':6000}")
                 + ",[" + Pk("112", "{'uid':ME,'auid':1002,'i':1,'bm':1000,'ttb':7000}") + "," + Pk("112", "{'uid':1002,'auid':ME,'i':3,'bm':1750,'ttb':8750}")
                 + "]," + Pk("112", "{'uid':ME,'auid':-1,'i':1,'bm':1750,'ttb':10500}")
                 + ",[" + Pk("112", "{'uid':ME,'auid':1002,'i':4,'bm':5250,'ttb':15750}") + "," + Pk("112", "{'uid':1002,'auid':ME,'i':5,'bm':93250,'ttb':109000}") + "]]"));
             Click(A + "btnCall");
-            Assert.True(Until(() => TextAt(S + "0/objInfo/txtAction") == "Theo"));
+            Assert.True(Shows(S + "0/objInfo/txtAction", "Theo"));
             Assert.Equal("47,000", TextAt(S + "0/objInfo/txtChip"));
-            Assert.False(On(A + "btnFold") || On(S + "0/objInfo/imgTimer"));
+            Assert.False(Active(A + "btnFold") || Active(S + "0/objInfo/imgTimer"));
 
             Push("115", "{'ul':'ME#1002','cl':'21#9','auid':ME}");
             Assert.True(Until(() => Cards(0) == "K♦~ K♠ K♥ 9♣ -"));
-            Assert.False(On(S + "0/objInfo/txtAction"));
+            Assert.False(Active(S + "0/objInfo/txtAction"));
             Assert.Equal("Cược: 0", TextAt(V + "objBetGame/txtBetCurrent"));
             Click(A + "btnRaiseUp");
-            Assert.True(On(A + "objRaiseParent/btnRaisePart4"));
+            Assert.True(Active(A + "objRaiseParent/btnRaisePart4"));
             Click(A + "btnRaise");
-            Assert.True(Until(() => TextAt(S + "1/objInfo/txtAction") == "Tố 1/4"));
+            Assert.True(Shows(S + "1/objInfo/txtAction", "Tố 1/4"));
             Assert.Equal("Tố", TextAt(S + "0/objInfo/txtAction"));
             Assert.Equal("93,250", TextAt(S + "1/objInfo/txtChip"));
             Assert.False(Commands.Find<Button>(A + "btnRaiseUp").interactable);
             Click(A + "btnCall");
-            Assert.True(Until(() => TextAt(S + "0/objInfo/txtChip") == "44,250"));
+            Assert.True(Shows(S + "0/objInfo/txtChip", "44,250"));
 
             Push("116", "{'ul':'ME#1002','auid':ME,'cid':34}");
             Assert.True(Until(() => Cards(1) == "A♠* A♣ 10♥ 10♠ A♠*"));
             Assert.Equal("K♦~ K♠ K♥ 9♣ 9♦~", Cards(0));
             Click(A + "btnRaiseUp");
             Click(A + "objRaiseParent/btnRaisePart2");
-            Assert.True(Until(() => TextAt(S + "1/objInfo/txtAction") == "Tố tất"));
+            Assert.True(Shows(S + "1/objInfo/txtAction", "Tố tất"));
             Assert.Equal("Tố 1/2", TextAt(S + "0/objInfo/txtAction"));
             Assert.Equal("0", TextAt(S + "1/objInfo/txtChip"));
             Assert.Equal("Tổng cược: 109,000", TextAt(V + "objBetGame/txtBetTotal"));
             Assert.Equal(new[] { "{\"i\":1}", "{\"i\":1}", "{\"i\":1}", "{\"i\":4}" },
                 Server.Received.Where(x => x.UserId == MyInfo.SFS_ID && x.Cmd == "112").Select(x => x.Params));
 
-            Reply("114", Pk("114", "{'uid':ME,'auid':-1}"));
+            ReplyPackets("114", Pk("114", "{'uid':ME,'auid':-1}"));
             Click(A + "btnFold");
-            Assert.True(Until(() => TextAt(S + "0/objInfo/txtAction") == "Úp bài"));
+            Assert.True(Shows(S + "0/objInfo/txtAction", "Úp bài"));
             Assert.Equal("K♦*~ K♠* K♥* 9♣* 9♦*~", Cards(0));
             Push("15", "{'ul':'1002','grs':'1002$ME#11000$-11000#109000$39000'}");
-            Assert.True(Until(() => On(S + "1/objInfo/objWin")));
+            Assert.True(Until(() => Active(S + "1/objInfo/objWin")));
             Assert.Equal("+11,000", TextAt(S + "1/objInfo/txtChipResult"));
             Assert.Equal("-11,000", TextAt(S + "0/objInfo/txtChipResult"));
             Assert.Equal("109,000", TextAt(S + "1/objInfo/txtChip"));
-            Assert.True(On(S + "0/objInfo/objLose"));
-            Assert.True(Until(() => !On(S + "1/objInfo/objWin"), 6));
+            Assert.True(Active(S + "0/objInfo/objLose"));
+            Assert.True(Until(() => !Active(S + "1/objInfo/objWin"), 6));
         }
 
         [Fact]
@@ -209,20 +194,20 @@ namespace Game.Tests
             Enter();
             StartHand();
             Push("15", "{'ul':'ME#1002','grs':'ME$1002#1900$-1000#50900$96000','cl':'38$12$51$21$34#0$13$48$9$33'}");
-            Assert.True(Until(() => On(S + "0/objInfo/objWin")));
+            Assert.True(Until(() => Active(S + "0/objInfo/objWin")));
             Assert.Equal("+1,900", TextAt(S + "0/objInfo/txtChipResult"));
             Assert.Equal("50,900", TextAt(S + "0/objInfo/txtChip"));
             Assert.Equal(50900, MyInfo.CHIP);
-            Assert.True(On(S + "1/objInfo/objLose") && !On(S + "1/objInfo/objWin"));
+            Assert.True(Active(S + "1/objInfo/objLose") && !Active(S + "1/objInfo/objWin"));
             Assert.Equal("96,000", TextAt(S + "1/objInfo/txtChip"));
             Assert.Equal("Cù lũ", TextAt(S + "0/objInfo/txtValueHandCards"));
             Assert.Equal("Thú", TextAt(S + "1/objInfo/txtValueHandCards"));
             Assert.Equal("K♦ K♠ K♥ 9♣ 9♦", Cards(0));
             Assert.Equal("A♠ A♣ 10♥ 10♠ 8♦~", Cards(1));
 
-            Assert.True(Until(() => On(V + "btnStartGame"), 11));
+            Assert.True(Until(() => Active(V + "btnStartGame"), 11));
             Assert.Equal("- - - - -", Cards(1));
-            Assert.False(On(S + "0/objInfo/objWin") || On(S + "0/objInfo/txtValueHandCards") || On(V + "objBetGame"));
+            Assert.False(Active(S + "0/objInfo/objWin") || Active(S + "0/objInfo/txtValueHandCards") || Active(V + "objBetGame"));
         }
 
         [Fact]
@@ -233,12 +218,12 @@ namespace Game.Tests
             Click(V + "btnExit");
             Assert.Equal("Ván đánh chưa kết thúc. Thoát bàn sẽ coi như \"Úp bài\"", TextAt("Canvas/PopupFull/panel/txtContent"));
             Click("Canvas/PopupFull/panel/btnCancel");
-            Assert.False(On("Canvas/PopupFull/panel"));
-            Reply("110", Pk("110", "{'uid':ME,'h':1002}"));
-            Reply("5", Pk("5", "{'gid':1}"));
+            Assert.False(Active("Canvas/PopupFull/panel"));
+            ReplyPackets("110", Pk("110", "{'uid':ME,'h':1002}"));
+            ReplyPackets("5", Pk("5", "{'gid':1}"));
             Click(V + "btnExit");
             Click("Canvas/PopupFull/panel/btnOk");
-            Assert.True(Until(() => SceneManager.GetActiveScene().name == "WaitingRoom"));
+            Assert.True(Scene("WaitingRoom"));
             Assert.Equal("{}", Sent("110"));
             Assert.Equal("{\"gid\":1}", Sent("5"));
         }
@@ -250,10 +235,10 @@ namespace Game.Tests
             StartHand();
             Push("46", "{'ul':[ME,1003]}");
             Push("15", "{'ul':'ME','grs':'ME$1002#1000$-1000#51000$97000'}");
-            Assert.True(Until(() => On("Canvas/PopupAlert/panel/panelAlert"), 6));
+            Assert.True(Until(() => Active("Canvas/PopupAlert/panel/panelAlert"), 6));
             Assert.Equal("Bạn không đủ tiền tham gia ván chơi. Vui lòng nạp thêm!", TextAt("Canvas/PopupAlert/panel/panelAlert/txtContent"));
-            Assert.False(On(S + "2/objInfo"));
-            Assert.True(On(S + "1/objInfo"));
+            Assert.False(Active(S + "2/objInfo"));
+            Assert.True(Active(S + "1/objInfo"));
             Click("Canvas/PopupAlert/panel/panelAlert/btnOk");
             Assert.True(Until(() => Sent("5") == "{\"gid\":1}"));
         }
@@ -262,29 +247,29 @@ namespace Game.Tests
         public void InviteChatAndSettings()
         {
             Enter();
-            Reply("44", Pk("44", "{'ul':'2001#avatar_1.png#50000#Hoa#2$2002#avatar_4.png#120000#Tuan#0'}"));
+            ReplyPackets("44", Pk("44", "{'ul':'2001#avatar_1.png#50000#Hoa#2$2002#avatar_4.png#120000#Tuan#0'}"));
             Click(V + "btnInvite");
             string rows = "Canvas/PopupInvite/panel/trsfItemParent/objItemPlayer(Clone)";
-            Assert.True(Until(() => TextAt(rows + "/txtName") == "Hoa"));
+            Assert.True(Shows(rows + "/txtName", "Hoa"));
             Click(rows);
-            Assert.True(Until(() => TextAt(rows + "/txtName") == "Tuan"));
+            Assert.True(Shows(rows + "/txtName", "Tuan"));
             Assert.True(Until(() => Sent("45") == "{\"uid\":2001}"));
             Click("Canvas/PopupInvite/panel/btnClose");
-            Assert.False(On("Canvas/PopupInvite/panel"));
+            Assert.False(Active("Canvas/PopupInvite/panel"));
 
             Click("Canvas/PopupChat/btnChat");
             Do("type Canvas/PopupChat/popupChat/inputChat xin chào cả bàn");
             Click("Canvas/PopupChat/popupChat/btnSendChat");
-            Assert.True(Until(() => TextAt(S + "0/txtChat") == "xin chào cả bàn"));
+            Assert.True(Shows(S + "0/txtChat", "xin chào cả bàn"));
             Server.Public("1002#1#2");
-            Assert.True(Until(() => TextAt(S + "1/txtChat") == "Hehe"));
+            Assert.True(Shows(S + "1/txtChat", "Hehe"));
 
             Click("Canvas/PopupModule/btnModule");
-            bool off = On("Canvas/PopupModule/panel/btnSound/SoundOff");
+            bool off = Active("Canvas/PopupModule/panel/btnSound/SoundOff");
             Click("Canvas/PopupModule/panel/btnSound");
-            Assert.NotEqual(off, On("Canvas/PopupModule/panel/btnSound/SoundOff"));
+            Assert.NotEqual(off, Active("Canvas/PopupModule/panel/btnSound/SoundOff"));
             Click("Canvas/PopupModule/panel/btnClose");
-            Assert.False(On("Canvas/PopupModule/panel"));
+            Assert.False(Active("Canvas/PopupModule/panel"));
         }
 
         [Fact]
@@ -295,9 +280,9 @@ namespace Game.Tests
             for (int i = 0; i < cmds.Length; i++)
             {
                 Load("XiToScene");
-                Assert.True(Until(() => TextAt(S + "0/objInfo/txtName") == "player01"));
+                Assert.True(Shows(S + "0/objInfo/txtName", "player01"));
                 Push(cmds[i], "{}");
-                Assert.True(Until(() => On("Canvas/PopupAlert/panel/panelAlert")));
+                Assert.True(Until(() => Active("Canvas/PopupAlert/panel/panelAlert")));
                 Assert.EndsWith("sẽ được tự động chuyển ra phòng chờ.", TextAt("Canvas/PopupAlert/panel/panelAlert/txtContent"));
                 Click("Canvas/PopupAlert/panel/panelAlert/btnOk");
                 Assert.True(Until(() => SceneManager.GetActiveScene().name == "HomeScene" && Server.Received.Count(x => x.UserId == MyInfo.SFS_ID && x.Cmd == "123") == i + 1));
@@ -317,10 +302,10 @@ namespace Game.Tests
             Assert.Equal("P1 cards???", TextAt(txt));
             Do("type Canvas/Cheat/inputCardP0 10,71,82,93,130");
             Do("type Canvas/Cheat/inputCardP1 11,72,83,90,131");
-            Reply("cheat", Pk("cheat", "{}"));
-            Reply("8", Pk("8", "{'ul':'ME#1002','cl':'0,19'}"));
+            ReplyPackets("cheat", Pk("cheat", "{}"));
+            ReplyPackets("8", Pk("8", "{'ul':'ME#1002','cl':'0,19'}"));
             Click("Canvas/Cheat/btnCheat");
-            Assert.True(Until(() => On(Pick + "btnPickCard0")));
+            Assert.True(Until(() => Active(Pick + "btnPickCard0")));
             Assert.Equal("{\"cl\":\"0,19,33,47,12#13,32,46,8,25###\"}", Sent("cheat"));
             Assert.Equal("{}", Sent("8"));
             Assert.Equal("Cheat", TextAt(txt));
