@@ -31,7 +31,6 @@ namespace GameServer
         private readonly List<Session> sessions = new List<Session>();
         private readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
         private TcpListener sfs;
-        private int lastUserId;
         private readonly Dictionary<string, int> userIds = new Dictionary<string, int>();
 
         private void StartSfs(int port)
@@ -163,7 +162,7 @@ namespace GameServer
             }
             // Each account keeps the user id of its first login: ids count from 1 in the order accounts first log in.
             if (!userIds.TryGetValue(user, out int id))
-                userIds[user] = id = ++lastUserId;
+                userIds[user] = id = userIds.Count + 1;
             s.UserId = id;
             s.Name = user;
             Console.WriteLine("SFS login #" + s.UserId + " " + user + " zone " + zone);
@@ -193,6 +192,8 @@ namespace GameServer
                 entry = list[Math.Min(n, list.Count - 1)];
             }
             IEnumerable<JsonNode> packets = entry is JsonArray many ? many : new[] { entry };
+            // "$chip", "$gold" and "$vp" in a packet's data stand for the sender's balances.
+            JsonObject balances = Balances(s);
             foreach (JsonObject packet in packets.OfType<JsonObject>())
             {
                 string join = (string)packet["join"];
@@ -205,8 +206,6 @@ namespace GameServer
                 JsonObject data = packet["data"] is JsonObject d ? d.DeepClone().AsObject() : null;
                 if (data != null)
                 {
-                    // "$chip", "$gold" and "$vp" stand for the sender's balances.
-                    JsonObject balances = Balances(s);
                     foreach (KeyValuePair<string, JsonNode> kv in data.ToArray())
                         if (kv.Value is JsonValue v && v.TryGetValue(out string text) && text.StartsWith("$") && balances.ContainsKey(text.Substring(1)))
                             data[kv.Key] = balances[text.Substring(1)]?.DeepClone();
