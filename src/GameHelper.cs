@@ -78,23 +78,17 @@ public class GameHelper
         _callBack();
     }
 
+    /// <summary>
+    /// Downloads the image as ApiHelper does and hands on its sprite.
+    /// </summary>
     public static IEnumerator Thread(string _url, BaseCallBack.onCallBackSprite _callBack)
     {
-        WWW www = new WWW(_url);
-        yield return www;
-        _callBack(CreateSprite(www.texture));
+        return ApiHelper.Instance.Thread(_url, _url, (_name, _spr) => _callBack(_spr));
     }
 
     public static IEnumerator Thread(int _index, string _url, BaseCallBack.onCallBackIntSprite _callBack)
     {
-        WWW www = new WWW(_url);
-        yield return www;
-        _callBack(_index, CreateSprite(www.texture));
-    }
-
-    private static Sprite CreateSprite(Texture2D _tex)
-    {
-        return Sprite.Create(_tex, new Rect(0, 0, _tex.width, _tex.height), new Vector2(0.5f, 0.5f));
+        return ApiHelper.Instance.Thread(_index, _url, _callBack);
     }
 
     public static void DoOpen(Transform _popup, TweenCallback _onDone)
