@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 using System.Threading;
@@ -13,21 +14,32 @@ namespace Host
     /// </summary>
     public static class Commands
     {
-        /// <summary>Game seconds per frame, and real milliseconds slept after each frame.</summary>
-        public static float Step = 1f / 30f;
+        /// <summary>
+        /// Game seconds per frame (0: the real time since the last frame, as Unity's clock runs), and real
+        /// milliseconds slept after each frame.
+        /// </summary>
+        public static float Step = 0f;
         public static int SleepMs = 33;
+        private static readonly Stopwatch clock = Stopwatch.StartNew();
+        private static double lastFrame;
 
-        public static void Frame()
+        /// <summary>Runs one frame and returns its game seconds.</summary>
+        public static float Frame()
         {
-            EngineLoop.RunFrame(Step);
+            double now = clock.Elapsed.TotalSeconds;
+            float delta = Step > 0 ? Step : (float)(now - lastFrame);
+            lastFrame = now;
+            EngineLoop.RunFrame(delta);
             if (SleepMs > 0)
                 Thread.Sleep(SleepMs);
+            return delta;
         }
 
         public static void Run(float _seconds)
         {
-            for (float t = 0; t < _seconds; t += Step)
-                Frame();
+            for (float t = 0; t < _seconds; t += Frame())
+            {
+            }
         }
 
         /// <summary>
@@ -36,12 +48,11 @@ namespace Host
         /// </summary>
         public static bool RunUntil(Func<bool> _condition, float _seconds = 10f)
         {
-            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-            for (float t = 0; t < _seconds || watch.Elapsed.TotalSeconds < Math.Min(_seconds, 5f); t += Step)
+            Stopwatch watch = Stopwatch.StartNew();
+            for (float t = 0; t < _seconds || watch.Elapsed.TotalSeconds < Math.Min(_seconds, 5f); t += Frame())
             {
                 if (_condition())
                     return true;
-                Frame();
             }
             return _condition();
         }

@@ -7,7 +7,7 @@ namespace GameServer
 {
     public static class Program
     {
-        private const string Usage = "commands: push [@UID] CMD JSON | admin TEXT | public TEXT | drop | reload | quit";
+        private const string Usage = "commands: push [@UID] CMD JSON | rest PATH JSON | admin TEXT | public TEXT | drop | reload | quit";
 
         public static void Main(string[] args)
         {
@@ -34,7 +34,7 @@ namespace GameServer
             server.Stop();
         }
 
-        private static void Execute(Server server, string line)
+        public static void Execute(Server server, string line)
         {
             string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
@@ -50,6 +50,10 @@ namespace GameServer
                     }
                     string[] cmdJson = rest.Split(' ', 2);
                     server.Push(userId, cmdJson[0], cmdJson.Length > 1 ? cmdJson[1] : "{}");
+                    break;
+                case "rest":
+                    string[] pathJson = rest.Split(' ', 2);
+                    server.SetRest(pathJson[0], pathJson.Length > 1 ? pathJson[1] : "{}");
                     break;
                 case "admin":
                     server.Admin(rest);

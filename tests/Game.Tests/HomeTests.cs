@@ -306,7 +306,7 @@ namespace Game.Tests
             Assert.Null(Commands.Find(a + "btnRegister"));
             Assert.Equal("no active button " + a + "btnStart", Do("click " + a + "btnStart"));
 
-            Server.SetRest("/api/v1/arena/data", "{\"status\":1,\"is_regis\":1,\"user_regis\":26,\"remain_time\":600,\"chip_regis\":\"10000\",\"top_day\":[],\"top_week\":[]}");
+            GameServer.Program.Execute(Server, "rest /api/v1/arena/data {\"status\":1,\"is_regis\":1,\"user_regis\":26,\"remain_time\":600,\"chip_regis\":\"10000\",\"top_day\":[],\"top_week\":[]}");
             Do("click " + a + "btnBack");
             Do("click Canvas/HomeView/panelUI/Arena");
             Assert.True(Shows(a + "txtStatus", "Thi đấu kết thúc sau:"));
@@ -382,6 +382,17 @@ namespace Game.Tests
             Do("click " + i + "btnOK");
             Assert.True(Scene("PhomScene"));
             Assert.Equal("{\"rid\":12,\"gid\":4}", Sent("7"));
+            Assert.True(Shows("Canvas/EnemySlot0/UserName", "Lan"));
+            string[][] tables = { new[] { "5", "TLMNScene", "Canvas/Table/roomIdText", "Bàn số: 12" }, new[] { "1", "XiToScene", "Canvas/Players/Player0/objInfo/txtName", "player01" } };
+            foreach (string[] t in tables)
+            {
+                Load("HomeScene");
+                Server.Push("45", "{\"ivn\":\"kieu_phong#12#" + t[0] + "#1#1000#10000#\"}");
+                Assert.True(Until(() => Commands.Find(panel) != null));
+                Do("click " + i + "btnOK");
+                Assert.True(Scene(t[1]));
+                Assert.True(Shows(t[2], t[3]));
+            }
 
             Load("HomeScene");
             Server.DropAll();

@@ -191,8 +191,7 @@ namespace Game.Tests
         [Fact]
         public void LeaveOutsideAGameGoesToTheLobby()
         {
-            Enter();
-            Reply("110", "[{'cmd':'110','data':{'uid':ME}}]");
+            Enter(null, "tlmn_12");
             Do("click Canvas/btnExit");
             Assert.True(Scene("WaitingRoom"));
             Assert.Single(Sent("110"));

@@ -147,6 +147,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHostsClockKeepsToTheWallClock()
+        {
+            // The countdown runs on the host's clock, the results come on the server's real-time schedule.
+            Commands.Step = 0f;
+            try
+            {
+                Commands.Frame();
+                float start = Time.time;
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                Do("wait 1");
+                Assert.InRange(Time.time - start, watch.Elapsed.TotalSeconds - 0.05, watch.Elapsed.TotalSeconds + 0.05);
+            }
+            finally
+            {
+                Commands.Step = 0.05f;
+            }
+        }
+
+        [Fact]
         public void FormatsBetTypesAndChips()
         {
             // Every place: its label's client type maps to a server type and back to the place's index - 1.
