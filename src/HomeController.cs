@@ -349,6 +349,7 @@ public class HomeController : MonoBehaviour {
 	void InboxExitOnClick()
 	{
 		this.Inbox.Hide();
+		this.View.ShowOrHideUnreadInbox();
 	}
 
 	#endregion

@@ -310,6 +310,7 @@ public class TaiXiuRoomController : MonoBehaviour
 			foreach(KeyValuePair<int, long> bet in bets)
 			{
 				StartCoroutine(AnimatePlayerReBetMoney(bet));
+				this.CurrentAllBets[bet.Key] = bet.Value;
 				this.PlayerBettedMoney += bet.Value;
 			}
 			this.BettedMoney.text = TXUtil.ConvertMoneyToText(this.PlayerBettedMoney);

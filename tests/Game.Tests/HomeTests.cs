@@ -249,6 +249,7 @@ namespace Game.Tests
             Assert.Contains(Server.RestLog, l => l.Contains("removeinbox remove_id=31"));
             Do("click Canvas/PopupInbox/panel/btnExit");
             Assert.Null(Commands.Find("Canvas/PopupInbox/panel"));
+            Assert.Equal("1", TextAt("Canvas/HomeView/Header/btnInbox/TxtUnreadInbox"));
         }
 
         [Fact]

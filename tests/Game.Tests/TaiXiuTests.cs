@@ -49,6 +49,11 @@ namespace Game.Tests
             Do("click Canvas/Table/Tai");
             Assert.True(Until(() => TextAt("Canvas/Timer") == "39", 8));
             Assert.Empty(Sent(sent, "112"));
+            // The totals count the player's own bets: 12,000 on Xỉu is 5,000 more than the player's 7,000.
+            Server.Push("1418", "{\"tlbd\":\"1:12000\"}");
+            Assert.True(Until(() => Chips("Xiu").Sum(TXUtil.ConvertShortTextToMoney) >= 12000));
+            Commands.Run(0.5f);
+            Assert.Equal(12000, Chips("Xiu").Sum(TXUtil.ConvertShortTextToMoney));
         }
 
         [Fact]
