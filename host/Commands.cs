@@ -37,9 +37,9 @@ namespace Host
 
         public static void Run(float _seconds)
         {
-            for (float t = 0; t < _seconds; t += Frame())
-            {
-            }
+            float t = 0;
+            while (t < _seconds)
+                t += Frame();
         }
 
         /// <summary>

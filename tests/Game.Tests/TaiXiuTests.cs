@@ -155,6 +155,7 @@ namespace Game.Tests
         public void TheHostsClockKeepsToTheWallClock()
         {
             // The countdown runs on the host's clock, the results come on the server's real-time schedule.
+            float fixedStep = Commands.Step;
             Commands.Step = 0f;
             try
             {
@@ -166,7 +167,7 @@ namespace Game.Tests
             }
             finally
             {
-                Commands.Step = 0.05f;
+                Commands.Step = fixedStep;
             }
         }
 
