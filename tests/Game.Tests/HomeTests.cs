@@ -396,6 +396,12 @@ namespace Game.Tests
             }
 
             Load("HomeScene");
+            Server.Push("45", "{\"ivn\":\"hoang_long#103#4#2#2000#20000#\"}");
+            Assert.True(Until(() => Commands.Find(panel) != null));
+            Do("click " + i + "btnOK");
+            Assert.True(Shows(Alert + "txtContent", "Bàn chơi đã đầy"));
+            Assert.Equal("HomeScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Do("click " + Alert + "btnOk");
             Server.DropAll();
             Assert.True(Shows(Alert + "txtContent", "Kết nối chưa ổn định, vui lòng đăng nhập lại"));
             Do("click " + Alert + "btnOk");
