@@ -384,24 +384,24 @@ namespace Game.Tests
             Assert.True(Scene("PhomScene"));
             Assert.Equal("{\"rid\":12,\"gid\":4}", Sent("7"));
             Assert.True(Shows("Canvas/EnemySlot0/UserName", "Lan"));
-            string[][] tables = { new[] { "5", "TLMNScene", "Canvas/Table/roomIdText", "Bàn số: 12" }, new[] { "1", "XiToScene", "Canvas/Players/Player0/objInfo/txtName", "player01" } };
+            // A full table is refused by its room's rule even though the invitation names its game.
+            string[][] tables =
+            {
+                new[] { "kieu_phong#12#5#1#1000#10000#", "TLMNScene", "Canvas/Table/roomIdText", "Bàn số: 12" },
+                new[] { "kieu_phong#12#1#1#1000#10000#", "XiToScene", "Canvas/Players/Player0/objInfo/txtName", "player01" },
+                new[] { "hoang_long#103#4#2#2000#20000#", "HomeScene", Alert + "txtContent", "Bàn chơi đã đầy" }
+            };
             foreach (string[] t in tables)
             {
                 Load("HomeScene");
-                Server.Push("45", "{\"ivn\":\"kieu_phong#12#" + t[0] + "#1#1000#10000#\"}");
+                Server.Push("45", "{\"ivn\":\"" + t[0] + "\"}");
                 Assert.True(Until(() => Commands.Find(panel) != null));
                 Do("click " + i + "btnOK");
-                Assert.True(Scene(t[1]));
                 Assert.True(Shows(t[2], t[3]));
+                Assert.True(Scene(t[1]));
             }
 
             Load("HomeScene");
-            Server.Push("45", "{\"ivn\":\"hoang_long#103#4#2#2000#20000#\"}");
-            Assert.True(Until(() => Commands.Find(panel) != null));
-            Do("click " + i + "btnOK");
-            Assert.True(Shows(Alert + "txtContent", "Bàn chơi đã đầy"));
-            Assert.Equal("HomeScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Do("click " + Alert + "btnOk");
             Server.DropAll();
             Assert.True(Shows(Alert + "txtContent", "Kết nối chưa ổn định, vui lòng đăng nhập lại"));
             Do("click " + Alert + "btnOk");
