@@ -347,6 +347,7 @@ namespace Game.Tests
         public void PushesRefreshBalancesAndShowMessages()
         {
             EnterHome();
+            Assert.True(Until(() => Server.RestLog.Any(l => l.Contains("/game/exchange"))));
             int exchangeLoads = Server.RestLog.Count(l => l.Contains("/game/exchange"));
             Server.Push("122", "{\"chip\":75000,\"gold\":1200,\"vp\":120}");
             Assert.True(Shows("Canvas/HomeView/Header/txtChip", "75,000"));
