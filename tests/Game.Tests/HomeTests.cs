@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Host;
 using Xunit;
@@ -347,12 +348,13 @@ namespace Game.Tests
         public void PushesRefreshBalancesAndShowMessages()
         {
             EnterHome();
-            Assert.True(Until(() => Server.RestLog.Any(l => l.Contains("/game/exchange"))));
-            int exchangeLoads = Server.RestLog.Count(l => l.Contains("/game/exchange"));
+            Func<int> exchangeLoads = () => Server.RestLog.Count(l => l.Contains("/game/exchange"));
+            Assert.True(Until(() => exchangeLoads() > 0));
+            int loadsBefore = exchangeLoads();
             Server.Push("122", "{\"chip\":75000,\"gold\":1200,\"vp\":120}");
             Assert.True(Shows("Canvas/HomeView/Header/txtChip", "75,000"));
             Assert.Equal("1,200", TextAt("Canvas/HomeView/Header/txtGold"));
-            Assert.True(Until(() => Server.RestLog.Count(l => l.Contains("/game/exchange")) == exchangeLoads + 1));
+            Assert.True(Until(() => exchangeLoads() == loadsBefore + 1));
             Server.Push("129", "{\"Message\":\"Bạn được cộng 20,000 chip từ sự kiện.\",\"chip\":95000,\"gold\":1200,\"vp\":120}");
             Assert.True(Shows(Alert + "txtContent", "Bạn được cộng 20,000 chip từ sự kiện."));
             Assert.Equal("95,000", TextAt("Canvas/HomeView/Header/txtChip"));
