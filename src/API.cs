@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class API : MonoBehaviour
 {
-    private static readonly string MAIN_DOMAIN = System.Environment.GetEnvironmentVariable("GAME_API_DOMAIN") ?? "http://api.game-portal.example:8081";
+    private static readonly string MAIN_DOMAIN = System.Environment.GetEnvironmentVariable("GAME_API_DOMAIN") ?? "https://api.game-portal.example:8081";
     public const int Version = 15;
 
     public string domainAPI { get { return MAIN_DOMAIN + "/api/v1"; } }
@@ -101,7 +101,10 @@ public class API : MonoBehaviour
     private void Awake()
     {
         if (instance != null && instance != this)
+        {
             Destroy(this.gameObject);
+            return;
+        }
 
         instance = this;
         GameObject.DontDestroyOnLoad(this.gameObject);

@@ -35,7 +35,8 @@ public class ApiHelper : MonoBehaviour
 		WWW www = new WWW(_url);
 		yield return www;
 		Texture2D mainImage = www.texture;
-		Sprite spr = Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f));
+		Sprite spr = string.IsNullOrEmpty(www.error) ? Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f)) : null;
+		www.Dispose();
 		_spr(s, spr);
 	}
 
@@ -45,7 +46,8 @@ public class ApiHelper : MonoBehaviour
         WWW www = new WWW(_url);
         yield return www;
         Texture2D mainImage = www.texture;
-        Sprite spr = Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f));
+        Sprite spr = string.IsNullOrEmpty(www.error) ? Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f)) : null;
+        www.Dispose();
         _spr(_level, spr);
     }
 

@@ -383,7 +383,7 @@ public class LobbyController : MonoBehaviour
     /// <summary>
     /// "pbl" holds rooms separated by '$', and each room has fields separated by '#': id, bet,
     /// required chips, playing count, password flag ("1" means yes), player name. An empty "pbl"
-    /// still splits into one empty entry, and int.Parse throws on it.
+    /// is a tier with no rooms.
     /// </summary>
     private void LoadRoomsList(GamePacket param)
     {
@@ -394,7 +394,7 @@ public class LobbyController : MonoBehaviour
 
         int _roomLevel = param.GetInt("rlv");
         string _roomInfo = param.GetString("pbl");
-        string[] _arrRoomInfo = _roomInfo.Split('$');
+        string[] _arrRoomInfo = _roomInfo.Split(new[] { '$' }, System.StringSplitOptions.RemoveEmptyEntries);
 
         // Only the tier in the reply is cleared. Rooms from other tiers stay in dictIdRoom.
         View.ClearEmptyRooms(_roomLevel, 0);

@@ -385,6 +385,7 @@ public class LobbyView : MonoBehaviour
     public void UpdateChipUser(long _chip, long _gold)
     {
         txtChipUser.text = Utilities.GetStringMoneyByLong( _chip);
+        txtGoldUser.text = Utilities.GetStringMoneyByLong(_gold);
     }
 
     /// <summary>
@@ -410,7 +411,7 @@ public class LobbyView : MonoBehaviour
 
     /// <summary>
     /// Coroutine, so it must be started with StartCoroutine. It loads the image at _url and
-    /// replaces the avatar once the download finishes. The sprite pivot is the centre, (0.5, 0.5).
+    /// replaces the avatar once the download succeeds. The sprite pivot is the centre, (0.5, 0.5).
     /// </summary>
     public IEnumerator UpdateAvatarThread(string _url)
     {
@@ -418,7 +419,9 @@ public class LobbyView : MonoBehaviour
         yield return www;
         Texture2D mainImage = www.texture;
         Sprite spr = Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f));
-        imgAvatar.sprite = spr;
+        if (string.IsNullOrEmpty(www.error))
+            imgAvatar.sprite = spr;
+        www.Dispose();
     }
 
 

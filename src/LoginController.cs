@@ -365,6 +365,7 @@ public class LoginController : MonoBehaviour
         }
 
         View.ShowErrorSignIn(string.Empty);
+        LoadingManager.Instance.ENABLE = false;
 
         if (string.IsNullOrEmpty(_uname))
         {
@@ -424,6 +425,11 @@ public class LoginController : MonoBehaviour
         else if (nodeRsp[KEY_CODE].AsInt == 401)
         {
             View.ShowErrorSignIn("Tên đăng nhập hoặc mật khẩu không đúng.");
+            LoadingManager.Instance.ENABLE = false;
+        }
+        else if (nodeRsp[KEY_CODE].AsInt != 0)
+        {
+            View.ShowErrorSignIn(nodeRsp["message"].Value);
             LoadingManager.Instance.ENABLE = false;
         }
         else

@@ -55,11 +55,11 @@ public class SFS : MonoBehaviour
     {
         Application.runInBackground = true;
         Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
-        // A second SFS object destroys itself. instance is still set to this component, because
-        // Destroy only takes effect at the end of the frame.
+        // A second SFS object destroys itself and leaves instance to the first.
         if (instance != null && instance != this)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         instance = this;

@@ -143,7 +143,7 @@ namespace GameServer
                     case "/api/v1/users/create":
                         return CreateAccount(Field(form, "username"), Field(form, "pwd"));
                     case "/api/v1/users/login":
-                        return SignIn(Field(form, "username"), Field(form, "pwd"));
+                        return rest.TryGetValue(path, out JsonNode signIn) ? signIn.DeepClone() : SignIn(Field(form, "username"), Field(form, "pwd"));
                     case "/api/v1/users/update":
                         return UpdateAccount(token, form);
                     case "/api/v1/payment/cardcharging":

@@ -35,7 +35,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WWW : CustomYieldInstruction
+    public sealed class WWW : CustomYieldInstruction, IDisposable
     {
         private sealed class Result
         {
@@ -125,6 +125,11 @@ namespace UnityEngine
         public string error
         {
             get { return isDone ? m_Result.Error : null; }
+        }
+
+        // Nothing native is held: the response was read and disposed when it came.
+        public void Dispose()
+        {
         }
 
         // A blank texture with the size read from the PNG header, or 1x1 for anything else.

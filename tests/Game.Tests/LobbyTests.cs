@@ -50,6 +50,12 @@ namespace Game.Tests
             Do("click " + UI + "btnRefresh");
             Assert.True(Until(() => SentAll("4").Length == 4));
             Assert.Equal("{\"rlv\":2}", SentAll("4").Last());
+
+            Reply("4", "[{'cmd':'4','data':{'chip':50000,'rlv':2,'acv':'3#4#5','pbl':''}}]");
+            Do("click " + UI + "btnRefresh");
+            Assert.True(Shows(header + "txtWinUser", "3"));
+            Assert.Null(Commands.Find(UI + "imgBgRoomList/panelRoomJunior/trsfItemRoomJuniorParent/objItemRoom(Clone)#0"));
+            Assert.Null(Commands.Find(UI + "Loading"));
         }
 
         [Fact]

@@ -11,6 +11,7 @@ namespace Game.Tests
         private const string SignInPanel = "Canvas/LoginView/panelSignIn/";
         private const string SignUpPanel = "Canvas/LoginView/panelSignUp/";
         private const string Alert = "Canvas/PopupAlert/panel/panelAlert/";
+        private const string Loading = "objDontDestroy(Clone)/Loading";
 
         private static void SignUp(string _name, string _pass, string _confirm)
         {
@@ -57,6 +58,7 @@ namespace Game.Tests
                 Do("type " + SignInPanel + "inputPasswordSignIn " + c.pass);
                 Do("click " + SignInPanel + "btnSignIn");
                 Assert.True(Shows(SignInPanel + "txtErrorSignIn", c.error), c.error);
+                Assert.False(Active(Loading), c.error);
             }
             Assert.Equal(logins, Server.RestLog.Count(l => l.Contains("users/login")));
 
@@ -75,6 +77,12 @@ namespace Game.Tests
             Do("type " + SignInPanel + "inputPasswordSignIn wrong99");
             Do("click " + SignInPanel + "btnSignIn");
             Assert.True(Shows(SignInPanel + "txtErrorSignIn", "Tên đăng nhập hoặc mật khẩu không đúng."));
+            Server.SetRest("/api/v1/users/login", "{\"code\":403,\"message\":\"Tài khoản đang bị khóa\"}");
+            Do("type " + SignInPanel + "inputPasswordSignIn 123456");
+            Do("click " + SignInPanel + "btnSignIn");
+            Assert.True(Shows(SignInPanel + "txtErrorSignIn", "Tài khoản đang bị khóa"));
+            Assert.False(Active(Loading));
+            Server.Reload();
 
             SignIn();
             Assert.Equal(50000, MyInfo.CHIP);
@@ -82,6 +90,10 @@ namespace Game.Tests
             Assert.NotNull(DataHelper.GetAvatar("avatar_1.png"));
             Assert.NotNull(DataHelper.GetVip(MyInfo.VIPPOINT));
             Assert.True(Scene("HomeScene"));
+
+            Sprite failed = DataHelper.GetAvatar("avatar_1.png");
+            ApiHelper.Instance.CallBack("broken.png", "http://127.0.0.1:1/files/avatar/broken.png", (_name, _spr) => failed = _spr);
+            Assert.True(Until(() => failed == null));
         }
 
         [Fact]
