@@ -614,6 +614,9 @@ namespace ControllerXT
                     WorkDone = true;
                     StartCoroutine(TimesUp());
                     break;
+                default:
+                    HandleNextWorkInQueue();
+                    break;
             }
         }
 
@@ -631,7 +634,7 @@ namespace ControllerXT
                 GamePacket gp = new GamePacket("123");
                 sfs.SendZoneRequest(gp);
             });
-            WorkDone = true;
+            HandleNextWorkInQueue();
         }
 
         IEnumerator TimesUp()
@@ -648,7 +651,7 @@ namespace ControllerXT
                 GamePacket gp = new GamePacket("123");
                 sfs.SendZoneRequest(gp);
             });
-            WorkDone = true;
+            HandleNextWorkInQueue();
         }
 
         private void RspCountDown(GamePacket param)
@@ -806,7 +809,11 @@ namespace ControllerXT
         {
             var id = param.GetInt("uid");
             int card = param.GetInt("cid");
-            if (!dictIdPos.ContainsKey(id)) return;
+            if (!dictIdPos.ContainsKey(id))
+            {
+                HandleNextWorkInQueue();
+                return;
+            }
 
             var pos = dictIdPos[id]; //position
             if (pos == 0) // Me
@@ -951,7 +958,11 @@ namespace ControllerXT
             var idTurn = _param.GetInt("auid");
             View.HideRaiseParent();
 
-            if (!dictIdPos.ContainsKey(id)) return;
+            if (!dictIdPos.ContainsKey(id))
+            {
+                HandleNextWorkInQueue();
+                return;
+            }
             var pos = dictIdPos[id];
             InfoAll[pos].IsReady = false;
 

@@ -281,12 +281,31 @@ namespace Game.Tests
             {
                 Load("XiToScene");
                 Assert.True(Shows(S + "0/objInfo/txtName", "player01"));
+                // Queued behind the deal, with a join after it that the popup must not hold up.
+                Push("8", "{'ul':'ME#1002','cl':'12,38'}");
                 Push(cmds[i], "{}");
+                Push("6", "{'ui':'1003#u503#Minh#40000#avatar_3.png#5','ps':2}");
                 Assert.True(Until(() => Active("Canvas/PopupAlert/panel/panelAlert")));
+                Assert.True(Shows(S + "2/objInfo/txtName", "Minh"));
                 Assert.EndsWith("sẽ được tự động chuyển ra phòng chờ.", TextAt("Canvas/PopupAlert/panel/panelAlert/txtContent"));
                 Click("Canvas/PopupAlert/panel/panelAlert/btnOk");
                 Assert.True(Until(() => SceneManager.GetActiveScene().name == "HomeScene" && Server.Received.Count(x => x.UserId == MyInfo.SFS_ID && x.Cmd == "123") == i + 1));
             }
+        }
+
+        [Fact]
+        public void PacketsWithNoHandlerOrUnknownPlayerDoNotHoldTheQueue()
+        {
+            Enter();
+            Push("WatcherGetGameRoomInfoOK", "{}");
+            Push("6", "{'ui':'1003#u503#Minh#40000#avatar_3.png#5','ps':2}");
+            Assert.True(Shows(S + "2/objInfo/txtName", "Minh"));
+            Push("114", "{'uid':1009,'auid':-1}");
+            Push("110", "{'uid':1003,'h':ME}");
+            Assert.True(Until(() => !Active(S + "2/objInfo")));
+            Push("111", "{'uid':1009,'cid':3}");
+            Push("6", "{'ui':'1003#u503#Minh#40000#avatar_3.png#5','ps':3}");
+            Assert.True(Shows(S + "3/objInfo/txtName", "Minh"));
         }
 
         [Fact]
