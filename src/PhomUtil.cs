@@ -354,6 +354,7 @@ public class PhomUtil : MonoBehaviour {
 	public static Combination Clone(Combination combination) {
 		return new Combination {
 			All = Clone(combination.All),
+			ChosenMeld = Clone(combination.ChosenMeld),
 			Runs = Clone(combination.Runs),
 			Sets = Clone(combination.Sets),
 			Waits = Clone(combination.Waits),

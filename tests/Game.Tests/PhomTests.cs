@@ -321,6 +321,10 @@ namespace Game.Tests
             Assert.Equal(new[] { 0, 2, -1 }, new[] { 25, 17, 40 }.Select(id => PhomUtil.GetMeldOrder(id, b)));
             Combination c = PhomUtil.ToCombination("0_1_2_12_25_38_40#0_1_2##12_25_38##40");
             Assert.Equal(new[] { 0, 1 }, new[] { 1, 38 }.Select(id => PhomUtil.GetMeldOrder(id, c)));
+            // A clone keeps the chosen meld, and with it the meld order.
+            Combination cc = PhomUtil.Clone(c);
+            Assert.True(PhomUtil.IsMeldInCombination(C(2, 0, 1), cc));
+            Assert.Equal(new[] { 0, 1 }, new[] { 1, 38 }.Select(id => PhomUtil.GetMeldOrder(id, cc)));
             Assert.Equal(new[] { 12, 25, 38 }, Ids(PhomUtil.GetUpperLaidDownCards(b)));
             Assert.Equal(new[] { 3, 4, 5 }, Ids(PhomUtil.GetLowerLaidDownCards(b)));
             Assert.Null(PhomUtil.GetLowerLaidDownCards(PhomUtil.ToCombination("12_25_38###12_25_38##")));
