@@ -97,15 +97,15 @@ public class TLMNPlayer : TLMNBasePlayer
 
 	public void SendCard ()
 	{
-		SendCard (currentSelectCards);
+		SendCard (new List<Card> (currentSelectCards));
 	}
 
 	public override void SendCard (List<Card> hitCards)
 	{
 		lock (this) {
 			quickUnselectBtn.SetActive (false);
-			// The selection is cleared before sorting; hitCards may be currentSelectCards itself,
-			// so callers get an empty list afterwards.
+			// The selection is cleared before sorting; SendCard () passes a copy of it, so hitCards
+			// keeps the played cards.
 			currentSelectCards.Clear ();
 			TLMNUtilities.SortCardsList (hitCards);
 			controller.SortSendCards (hitCards);

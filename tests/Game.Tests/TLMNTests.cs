@@ -166,6 +166,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SendCardPlaysTheSelection()
+        {
+            Enter();
+            Deal(false, Me);
+            Do("click Canvas/Player/cardGroup/Card(Clone)#0");
+            Do("click Canvas/Player/cardGroup/Card(Clone)#1");
+            TLMNPlayer player = Commands.Find<TLMNPlayer>("Canvas/Player");
+            player.SendCard();
+            Assert.Equal("2,16", Ids("Canvas/Table/sentCardObject"));
+            Assert.Equal(11, player.cards.Count);
+            Assert.Empty(player.currentSelectCards);
+        }
+
+        [Fact]
         public void InterruptWindowAndDeadHand()
         {
             Enter();
