@@ -94,7 +94,8 @@ public class TLMNEnemyPlayer : TLMNBasePlayer
 	{
 		var objName = gameObject.name;
 
-		Vector3 myPos = cardGroup.transform.position;
+		// The cards move in the group's own space, whose centre is its origin.
+		Vector3 myPos = Vector3.zero;
 
 		float x_gap = 36f;
 		float x, y = myPos.y;

@@ -124,7 +124,9 @@ public class TLMNPlayer : TLMNBasePlayer
 	public void SortCards ()
 	{
 		float x_gap = CARD_WIDTH;
-		Vector3 myPos = cardGroup.transform.position;
+		// The cards move in the group's own space, at the resting height that PickCard lowers
+		// them back to.
+		Vector3 myPos = new Vector3 (0, -2.9f);
 		// Centres the hand on the group: with 13 cards, 13 / 2 = 6, so the first card sits 600
 		// units left.
 		float x = myPos.x - cardGroup.transform.childCount / 2 * x_gap, y = myPos.y;

@@ -245,7 +245,8 @@ public class TLMNRoomController : MonoBehaviour
         }
 
         float cartInterval = 46f;
-        Vector3 center = sentCardObject.transform.position;
+        // The cards move in the pile's own space, whose centre is its origin.
+        Vector3 center = Vector3.zero;
         float moveStart = center.x - sentCardObject.transform.childCount / 2 * cartInterval;
         foreach(Transform card in sentCardObject.transform)
         {

@@ -39,8 +39,6 @@ namespace Host
             B.Set(deck, "jqkSprites", Named("FaceJ", "FaceQ", "FaceK"));
 
             TLMNPlayer player = Seat<TLMNPlayer>("Player", canvas, rc);
-            // SortCards lays the hand at the group's own position, and PickCard lowers a card back to y -2.9.
-            player.cardGroup.transform.localPosition = new Vector3(0, -2.9f);
             Transform buttons = B.Obj("buttonsGroup", player.transform, false).transform;
             Button("btnSendCard", buttons, "Đánh", rc, "RequestSendCard");
             Button("passBtn", buttons, "Bỏ lượt", rc, "RequestPass");

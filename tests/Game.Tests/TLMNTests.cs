@@ -89,11 +89,21 @@ namespace Game.Tests
             Assert.Equal("inviteIcon", Sprite("Canvas/Enemies/Enemy3/avatar"));
         }
 
+        private static bool LocalAt(string _group, int _index, float _x, float _y)
+        {
+            return Until(() => Group(_group).childCount > _index && Group(_group).GetChild(_index).localPosition.Equals(new Vector3(_x, _y, 0)));
+        }
+
         [Fact]
         public void GameDealsPlaysCutsAndSettles()
         {
             Enter();
+            // Seats and piles away from the screen's centre: cards lie around their own group.
+            Group("Canvas/Player").localPosition = new Vector3(20, -300);
+            Group("Canvas/Table").localPosition = new Vector3(30, 40);
+            Group("Canvas/Enemies/Enemy1").localPosition = new Vector3(450, 0);
             Deal(true, Me);
+            Assert.True(LocalAt("Canvas/Player/cardGroup", 0, -600, -2.9f) && LocalAt("Canvas/Player/cardGroup", 12, 600, -2.9f));
             Assert.Equal("2,16,30,44,6,45,21,35,10,50,25,26,40", Ids("Canvas/Player/cardGroup"));
             Assert.True(Active("Canvas/Player/timerBackground"));
             Assert.True(Active("Canvas/Player/buttonsGroup/btnSendCard"));
@@ -120,6 +130,7 @@ namespace Game.Tests
             Assert.True(Until(() => Sent("12").Count == 1));
             Assert.Equal("{\"cl\":[2,16,30,44],\"t\":3}", Sent("12")[0]);
             Assert.True(Until(() => Ids("Canvas/Table/sentCardObject") == "2,16,30,44"));
+            Assert.True(LocalAt("Canvas/Table/sentCardObject", 0, -92, 0) && LocalAt("Canvas/Player/cardGroup", 0, -400, -2.9f));
             Assert.Equal(9, Group("Canvas/Player/cardGroup").childCount);
             Assert.True(Active("Canvas/Enemies/Enemy1/timerBackground"));
             Push("12", "{'cl':[42,17,31,32],'t':3,'uid':21,'ua':23,'nr':false}");
@@ -151,6 +162,7 @@ namespace Game.Tests
             Push("118", "{'uid':23,'ugr':1}");
             Push("15", "{'grs':'ME#3#-5000##6_45_21_35_10_50_25_26$23#1#12000##$21#2#-7000#17#1_14_3_11_24_37_12_38'}");
             Assert.True(Until(() => Group("Canvas/Enemies/Enemy1/cardGroup").childCount == 8));
+            Assert.True(LocalAt("Canvas/Enemies/Enemy1/cardGroup", 0, -288, 0));
             Assert.Equal("Nhat", Sprite("Canvas/Enemies/Enemy3/rankImage"));
             Assert.Equal("Nhi", Sprite("Canvas/Enemies/Enemy1/rankImage"));
             Assert.Equal("Ba", Sprite("Canvas/Player/rankImage"));
