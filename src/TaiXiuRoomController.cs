@@ -303,6 +303,10 @@ public class TaiXiuRoomController : MonoBehaviour
 		this.PlayerAvatar.sprite = DataHelper.GetAvatar(MyInfo.AvatarName);
 		this.PlayerAvatarBorder.sprite = DataHelper.GetVip(MyInfo.VIPPOINT);
 
+		// A second room info (after command "7") replaces the bets and chips of the first.
+		RemoveChipsInButtons();
+		this.CurrentAllBets.Clear();
+		this.PlayerBettedMoney = 0;
 		string betData = gp.GetString("bd");
 		if(!string.IsNullOrEmpty(betData))
 		{

@@ -54,6 +54,10 @@ namespace Game.Tests
             Assert.True(Until(() => Chips("Xiu").Sum(TXUtil.ConvertShortTextToMoney) >= 12000));
             Commands.Run(0.5f);
             Assert.Equal(12000, Chips("Xiu").Sum(TXUtil.ConvertShortTextToMoney));
+            // Command 7 reloads the room info: the player's own bets are shown once, not added again.
+            Server.Push("7", "{}");
+            Assert.True(Until(() => Sent(sent, "10").Length == 2 && Chips("Xiu").SequenceEqual(new[] { "5K", "1K", "1K" })));
+            Assert.Equal("7,000", TextAt("Canvas/Player/BettedMoney"));
         }
 
         [Fact]
