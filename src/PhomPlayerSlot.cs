@@ -95,7 +95,8 @@ public class PhomPlayerSlot : PhomSlot
         int set1StarterIndex = -1;
         int set2StarterIndex = -1;
         int set3StarterIndex = -1;
-        int scrollIndex = 0;
+        // The end of the melds: the hand's end unless a card outside them follows.
+        int scrollIndex = HandZone.transform.childCount - 3;
         // The first three HandZone children are not cards, hence the -3 and the i + 3 offset
         // throughout.
         for (int i = 0; i < HandZone.transform.childCount - 3; i++)
@@ -193,8 +194,8 @@ public class PhomPlayerSlot : PhomSlot
         }
         if (set3StarterIndex != -1)
         {
-            // scrollIndex 0 means no card followed the third meld, so that meld runs to the end of
-            // the hand.
+            // scrollIndex is the hand's end when no card followed the third meld, so that meld runs
+            // to the end of the hand.
             if (scrollIndex != 0)
             {
                 meld3Range = scrollIndex - set3StarterIndex;
@@ -380,8 +381,11 @@ public class PhomPlayerSlot : PhomSlot
     public void PickRecommendedLaidDownCards()
     {
         PhomRoomController.Instance.IsAutoPickingCard = true;
-        // The list is cleared but the cards are not lowered, so a card selected before this call
-        // is picked again and drops back down.
+        // Cards selected before this call are lowered first, so each picked card is raised once.
+        foreach (PhomCard card in CurrentSelectedCards)
+        {
+            card.transform.position = new Vector3(card.transform.position.x, card.transform.position.y - PhomRoomController.CanvasScale * 60f);
+        }
         CurrentSelectedCards.Clear();
         foreach (PhomCard card in Combination.ChosenMeld)
         {
