@@ -41,6 +41,7 @@ public class TLMNRoomController : MonoBehaviour
     public bool isStarting;
     bool isAnimationStarting;
     Coroutine countDownCoroutine;
+    Coroutine waitFourPairCoroutine;
     [HideInInspector]
     public bool isNewRound;
 	[HideInInspector]
@@ -1048,7 +1049,12 @@ public class TLMNRoomController : MonoBehaviour
         {
             player.buttonsGroup.SetActive(false);
         }
-        StartCoroutine(SetTimeWaitFourPair(param.GetInt("ti")));
+        // A newer notice replaces a running one, so the older timer cannot hide the text early.
+        if(waitFourPairCoroutine != null)
+        {
+            StopCoroutine(waitFourPairCoroutine);
+        }
+        waitFourPairCoroutine = StartCoroutine(SetTimeWaitFourPair(param.GetInt("ti")));
         HandleNextWork();
     }
 
