@@ -273,6 +273,15 @@ public class PopupInfomationManager : MonoBehaviour
     {
         Debug.Log("Update AVATAR: " + SimpleJSON.JSONNode.Parse(_json).Value);
         SimpleJSON.JSONNode jSONNode = SimpleJSON.JSONNode.Parse(_json);
+        // A non-empty "code" field means failure, as in RspUpdatePass: the saved avatar stays and
+        // the server's message shows on the info panel.
+        if (!string.IsNullOrEmpty(jSONNode["code"].Value))
+        {
+            this.imgAvatar.sprite = MyInfo.sprAvatar;
+            this.SetEnablePanelRight(true, false, false);
+            this.ShowErrorInfo(jSONNode["message"].Value);
+            return;
+        }
         // The name the server returns replaces the local choice, so MyInfo follows the server and
         // not the clicked item.
         this.nameAvtCurrent = jSONNode["avatar"].Value;
@@ -396,13 +405,18 @@ public class PopupInfomationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The reply is applied without checking for an error code; a missing "info" node yields empty
-    /// values for phone, ID and email.
+    /// A reply with a non-empty "code" field is a failure: its message is shown and the saved phone,
+    /// ID and email stay.
     /// </summary>
     private void RspUpdateUserInfo(string _json)
     {
         Debug.Log(_json);
         SimpleJSON.JSONNode jSONNode = SimpleJSON.JSONNode.Parse(_json);
+        if (!string.IsNullOrEmpty(jSONNode["code"].Value))
+        {
+            this.ShowErrorInfo(jSONNode["message"].Value);
+            return;
+        }
         SimpleJSON.JSONNode jSONNode2 = jSONNode["info"];
         MyInfo.PHONE = jSONNode2["phone"].Value;
         MyInfo.CMND = jSONNode2["cmnd"].Value;

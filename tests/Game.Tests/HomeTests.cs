@@ -1,5 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using Host;
 using Xunit;
 
@@ -33,6 +36,14 @@ namespace Game.Tests
         private bool Logged(string _text)
         {
             return Until(() => { lock (Log) return Log.Any(l => l.Contains(_text)); });
+        }
+
+        /// <summary>
+        /// The scenario's answer for a REST path, to be changed and given to Server.SetRest.
+        /// </summary>
+        private static JsonObject ScenarioRest(string _path)
+        {
+            return JsonNode.Parse(File.ReadAllText(GameServer.Server.DefaultScenarioPath))["rest"][_path].AsObject();
         }
 
         [Fact]
@@ -135,6 +146,33 @@ namespace Game.Tests
             Do("click " + p + "btnClose");
             Assert.EndsWith("/" + chosen, Commands.Find<UnityEngine.UI.Image>("Canvas/HomeView/Header/btnAvatar/imgAvatar").sprite.name);
             Assert.Equal("{}", Sent("122"));
+        }
+
+        [Fact]
+        public void ProfileKeepsWhatTheServerRefuses()
+        {
+            EnterHome();
+            string p = "Canvas/PopupInfomation/panel/trsfPopup/";
+            Do("click Canvas/HomeView/Header/btnAvatar");
+            Do("type " + p + "panelInfo/inputPhone 0912345678");
+            Do("click " + p + "panelInfo/btnSave");
+            Assert.True(Until(() => MyInfo.PHONE == "0912345678" && !Active("Canvas/PopupInfomation/panel")));
+            // Signing in on another device ends this session, so the server refuses the next saves.
+            using (HttpClient http = new HttpClient())
+                http.PostAsync("http://127.0.0.1:" + Server.RestPort + "/api/v1/users/login", new StringContent("username=player01&pwd=123456")).Wait();
+            string refused = "Phiên đăng nhập đã hết hạn, vui lòng đăng nhập lại";
+            Do("click Canvas/HomeView/Header/btnAvatar");
+            Do("type " + p + "panelInfo/inputPhone 0987654321");
+            Do("click " + p + "panelInfo/btnSave");
+            Assert.True(Shows(p + "panelInfo/txtErrorInfo", refused));
+            Assert.Equal("0912345678", MyInfo.PHONE);
+
+            Do("click " + p + "btnChangeAvatar");
+            Do("click " + p + "panelAvatar/trsfAvatarParent/objAvatar(Clone)#3");
+            Do("click " + p + "panelAvatar/btnUpdateAvatar");
+            Assert.True(Shows(p + "panelInfo/txtErrorInfo", refused));
+            Assert.Equal("avatar_1.png", MyInfo.AvatarName);
+            Assert.EndsWith("/avatar_1.png", Commands.Find<UnityEngine.UI.Image>(p + "imgAvatar").sprite.name);
         }
 
         private static void ChangePass(string _popup, string _old, string _new)
