@@ -55,6 +55,7 @@ public class PopupCardWheelManager : MonoBehaviour {
     private int FreeTurn;
     private int currentSecond;
     private bool IsIdle = true;
+    private string spinType;
     private Coroutine lightThread;
     private long chip;
     private long gold;
@@ -105,9 +106,10 @@ public class PopupCardWheelManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// IsIdle blocks new spins until the current spin's completion callback sets it back. With no
-    /// free turns the player confirms the gold price first. Turns are always reloaded from the
-    /// server before spending, and gold is deducted locally before the request is sent.
+    /// IsIdle blocks new spins from the turn reload until the current spin's completion callback,
+    /// a refusal or a lack of gold sets it back. With no free turns the player confirms the gold
+    /// price first. Turns are always reloaded from the server before spending, and gold is
+    /// deducted locally before the request is sent.
     /// </summary>
     private void StartWheelOnClick() {
         if (!IsIdle) {
@@ -119,6 +121,7 @@ public class PopupCardWheelManager : MonoBehaviour {
                 popupFull.Hide();
             }, delegate {
                 popupFull.Hide();
+                IsIdle = false;
                 API.Instance.RequestCardWheelData(delegate (string json) {
                     Debug.Log("Data card wheel:\n" + json);
                     var node = SimpleJSON.JSONNode.Parse(json);
@@ -129,6 +132,7 @@ public class PopupCardWheelManager : MonoBehaviour {
                     }
                     else if (GOLD < CostGold) {
                         ShowError(StateError.NoMoney);
+                        IsIdle = true;
                     }
                     else {
                         GOLD -= CostGold;
@@ -139,6 +143,7 @@ public class PopupCardWheelManager : MonoBehaviour {
             });
         }
         else {
+            IsIdle = false;
             API.Instance.RequestCardWheelData(delegate (string json) {
                 Debug.Log("Data card wheel:\n" + json);
                 var node = SimpleJSON.JSONNode.Parse(json);
@@ -149,6 +154,7 @@ public class PopupCardWheelManager : MonoBehaviour {
                 }
                 else if (GOLD < CostGold) {
                     ShowError(StateError.NoMoney);
+                    IsIdle = true;
                 }
                 else {
                     GOLD -= CostGold;
@@ -160,11 +166,12 @@ public class PopupCardWheelManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// IsIdle is cleared here and set again only when the spin animation completes. A response with
-    /// code -1 returns before that, so IsIdle stays false until Show runs again.
+    /// IsIdle is cleared here and set again when the spin animation completes or the server
+    /// refuses the spin; the type tells a refusal whether gold was taken for it.
     /// </summary>
     private void RequestStartCardWheel(string _type, BaseCallBack.onCallBackString _callBack) {
         IsIdle = false;
+        spinType = _type;
         API.Instance.RequestStartCardWheel(_type, RspStartCardWheel);
     }
 
@@ -229,6 +236,12 @@ public class PopupCardWheelManager : MonoBehaviour {
         ShowTurnRemain();
         if (node["code"].AsInt == -1) {
             ShowError(node["message"].Value);
+            // A refused spin costs nothing: the gold taken for it is given back.
+            if (spinType == "gold") {
+                GOLD += CostGold;
+                ShowCashUser();
+            }
+            IsIdle = true;
             return;
         }
         var rewards = node["rewards"];

@@ -211,6 +211,8 @@ public class PopupLuckyWheelManager : MonoBehaviour
         {
             return;
         }
+        // Set at the tap, so a second tap before the replies sends no second spin.
+        IsRolling = true;
         SoundManager.PlaySound("Sounds/Common/Click");
         // Turn and remain_time are re-read before the spin request, so the free badge and timer
         // match the server at the moment of the spin.
@@ -306,6 +308,7 @@ public class PopupLuckyWheelManager : MonoBehaviour
         if (jSONNode["code"].AsInt == -1)
         {
             ShowError(jSONNode["message"].Value);
+            IsRolling = false;
         }
         else
         {

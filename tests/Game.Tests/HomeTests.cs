@@ -237,6 +237,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WheelsTakeOneSpinForADoubleTap()
+        {
+            EnterHome();
+            string lucky = "Canvas/PopupEvent/panel/PopupLuckyWheel/panel/";
+            Do("click Canvas/HomeView/panelUI/btnEvent");
+            Assert.True(Until(() => Active(lucky + "btnStart")));
+            Do("click " + lucky + "btnStart");
+            Do("click " + lucky + "btnStart");
+            Assert.True(Shows(lucky + "boxError/txtError", "Chúc mừng bạn đã nhận được\n2,000 chip"));
+            Assert.Single(Server.RestLog, l => l.Contains("/v1/event/freewheel"));
+            Assert.True(Until(() => !Active(lucky + "boxError")));
+
+            Do("click Canvas/PopupEvent/panel/btnBack");
+            string card = "Canvas/PopupCardWheel/panel/";
+            Do("click Canvas/HomeView/panelUI/btnCardWheel");
+            Assert.True(Shows(card + "txtTurn", "1 lượt quay"));
+            Do("click " + card + "btnStart");
+            Do("click " + card + "btnStart");
+            Assert.True(Shows(card + "boxError/txtError", "Chúc mừng bạn may mắn nhận được\nthẻ cào 20,000\nVui lòng kiểm tra hộp thư."));
+            Assert.Single(Server.RestLog, l => l.Contains("/v1/event/cardwheel"));
+        }
+
+        [Fact]
         public void CardWheelSpinsFreeThenForGold()
         {
             EnterHome();
@@ -267,6 +290,27 @@ namespace Game.Tests
             Assert.True(Shows(w + "txtGoldUser", "600"));
             Assert.True(Shows(w + "boxError/txtError", "Chúc mừng bạn may mắn nhận được\n20,000 chip"));
             Assert.Contains(Server.RestLog, l => l.Contains("event/cardwheel type=gold"));
+        }
+
+        [Fact]
+        public void CardWheelGivesBackARefusedGoldSpin()
+        {
+            Server.SetRest("/api/v1/event/data/cardwheel", "{\"gold\":\"400\",\"turn\":0,\"wheel_image\":\"/files/wheel/cardwheel.png\",\"data\":[{},{},{},{},{},{},{},{}]}");
+            Server.SetRest("/api/v1/event/cardwheel", "{\"code\":-1,\"message\":\"Vòng quay đang bảo trì\",\"turn\":0}");
+            EnterHome();
+            string w = "Canvas/PopupCardWheel/panel/";
+            Do("click Canvas/HomeView/panelUI/btnCardWheel");
+            Assert.True(Shows(w + "txtCostGold", "400/lượt"));
+            Do("click " + w + "btnStart");
+            Do("click Canvas/PopupFull/panel/btnOk");
+            Assert.True(Shows(w + "boxError/txtError", "Vòng quay đang bảo trì"));
+            Assert.Equal("1,000", TextAt(w + "txtGoldUser"));
+            Assert.Equal(1000, MyInfo.GOLD);
+
+            Server.SetRest("/api/v1/event/cardwheel", "{\"code\":0,\"turn\":0,\"index\":2,\"rewards\":{\"type\":\"chip\",\"value\":\"20000\"},\"items\":{\"chip\":\"70000\",\"gold\":\"600\"}}");
+            Do("click " + w + "btnStart");
+            Do("click Canvas/PopupFull/panel/btnOk");
+            Assert.True(Shows(w + "boxError/txtError", "Chúc mừng bạn may mắn nhận được\n20,000 chip"));
         }
 
         [Fact]
