@@ -279,11 +279,14 @@ public class PopupShopManager : MonoBehaviour {
 			}
 		}
 
-		// Item rows come only from the first key in dictProviderData (note the break). The rows
-		// are assumed to match for every provider, since a click looks its cost up under
-		// CurrentProvider.
+		// Item rows come only from the first provider key in dictProviderData (note the break);
+		// the headline, which is no dictionary, is skipped. The rows are assumed to match for
+		// every provider, since a click looks its cost up under CurrentProvider.
 		int index = 1;
 		foreach (string s in dictProviderData.Keys) {
+			if (dictProviderData[s] == null) {
+				continue;
+			}
 			foreach (DictionaryEntry entryValue in dictProviderData[s]) {
 				GameObject goItemSms = Instantiate (objItemSMS);
 				goItemSms.transform.SetParent (trsfSmsParentItem);

@@ -218,6 +218,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShopSmsTabTakesTheHeadlineBeforeTheProviders()
+        {
+            JsonObject rate = ScenarioRest("/api/v1/game/paymentrate");
+            JsonObject sms = new JsonObject { ["headline"] = "8798" };
+            foreach (string provider in new[] { "viettel", "mobifone", "vinaphone" })
+                sms[provider] = rate["sms"][provider].DeepClone();
+            rate["sms"] = sms;
+            Server.SetRest("/api/v1/game/paymentrate", rate.ToJsonString());
+            EnterHome();
+            Assert.True(Logged("JSON shop:"));
+            string s = "Canvas/PopupShop/panel/";
+            Do("click Canvas/HomeView/Header/btnShop");
+            Do("toggle " + s + "tabs/toggleSMS on");
+            Do("click " + s + "panelSMS/trsfSmsParentItem/objItemSMS(Clone)#0");
+            Assert.True(Logged("OpenURL sms:8798?&body=GC%20NAP10"));
+        }
+
+        [Fact]
         public void EventsSpinTheFreeWheelAndOpenTheActionLink()
         {
             EnterHome();
