@@ -70,7 +70,7 @@ public class PopupEventManager : MonoBehaviour
     }
 
     private int CurrentIndexEvent;
-    private int IndexWheel;
+    private int IndexWheel = -1;
     /// <summary>
     /// Builds thumbnails only once per component; later calls return early so items are not
     /// duplicated.
@@ -90,8 +90,7 @@ public class PopupEventManager : MonoBehaviour
         {
             if (item.Key.ToString().Equals("freewheel"))
             {
-                // If no "freewheel" key exists, IndexWheel keeps its old value, 0 on first run,
-                // and the first event is treated as the wheel.
+                // If no "freewheel" key exists, IndexWheel stays -1 and no event is the wheel.
                 IndexWheel = index;
                 break;
             }

@@ -255,6 +255,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EventsWithoutTheFreeWheelShowNoWheel()
+        {
+            JsonObject init = ScenarioRest("/api/v1/game/init");
+            init["show_config"]["events"].AsObject().Remove("freewheel");
+            Server.SetRest("/api/v1/game/init", init.ToJsonString());
+            EnterHome();
+            string e = "Canvas/PopupEvent/panel/";
+            Do("click Canvas/HomeView/panelUI/btnEvent");
+            Assert.True(Until(() => Active(e + "btnAction")));
+            Assert.False(Active(e + "PopupLuckyWheel/panel"));
+            Assert.DoesNotContain(Server.RestLog, l => l.Contains("event/data/freewheel"));
+        }
+
+        [Fact]
         public void WheelsTakeOneSpinForADoubleTap()
         {
             EnterHome();
