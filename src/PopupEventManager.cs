@@ -177,7 +177,7 @@ public class PopupEventManager : MonoBehaviour
         // Main images are downloaded once and cached on the item.
         if (lstItemMain[_index].SprBig == null)
         {
-            StartCoroutine(GameHelper.Thread(lstItemMain[_index].UrlSpr, OnShowSprMain));
+            StartCoroutine(GameHelper.Thread(_index, lstItemMain[_index].UrlSpr, OnShowSprMain));
         }
         else
         {
@@ -198,7 +198,7 @@ public class PopupEventManager : MonoBehaviour
         {
             if (lstItemMain[_index].SprAction == null)
             {
-                StartCoroutine(GameHelper.Thread(lstItemMain[_index].UrlSprAction, OnShowSprAction));
+                StartCoroutine(GameHelper.Thread(_index, lstItemMain[_index].UrlSprAction, OnShowSprAction));
             }
             else
             {
@@ -213,14 +213,19 @@ public class PopupEventManager : MonoBehaviour
 
     private void OnShowSprMain()
     {
-        // Reads CurrentIndex when the download finishes, so a fast switch can store the sprite on
-        // the item chosen later.
         imgMain.sprite = lstItemMain[CurrentIndex].SprBig;
     }
-    private void OnShowSprMain(Sprite _spr)
+    /// <summary>
+    /// The sprite is cached on the event it was downloaded for, and shown only if that event is
+    /// still the selected one.
+    /// </summary>
+    private void OnShowSprMain(int _index, Sprite _spr)
     {
-        lstItemMain[CurrentIndex].SprBig = _spr;
-        imgMain.sprite = _spr;
+        lstItemMain[_index].SprBig = _spr;
+        if (_index == CurrentIndex)
+        {
+            imgMain.sprite = _spr;
+        }
     }
 
     private void OnShowSprAction()
@@ -228,11 +233,14 @@ public class PopupEventManager : MonoBehaviour
         imgAction.gameObject.SetActive(true);
         imgAction.sprite = lstItemMain[CurrentIndex].SprAction;
     }
-    private void OnShowSprAction(Sprite _spr)
+    private void OnShowSprAction(int _index, Sprite _spr)
     {
-        lstItemMain[CurrentIndex].SprAction = _spr;
-        imgAction.gameObject.SetActive(true);
-        imgAction.sprite = _spr;
+        lstItemMain[_index].SprAction = _spr;
+        if (_index == CurrentIndex)
+        {
+            imgAction.gameObject.SetActive(true);
+            imgAction.sprite = _spr;
+        }
     }
     #endregion
 

@@ -269,6 +269,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EventPicturesStayWithTheirEvent()
+        {
+            EnterHome();
+            string e = "Canvas/PopupEvent/panel/";
+            Func<string> main = () => Commands.Find<UnityEngine.UI.Image>(e + "imgMain").sprite.name;
+            Do("click Canvas/HomeView/panelUI/btnEvent");
+            Assert.True(Until(() => main().EndsWith("freewheel_bg.png")));
+            // The action event's pictures are still on their way when the wheel event is chosen again.
+            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#1");
+            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#0");
+            Assert.False(Until(() => !main().EndsWith("freewheel_bg.png") || Active(e + "btnAction"), 2f));
+            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#1");
+            Assert.True(Until(() => main().EndsWith("napthe_bg.png") && Active(e + "btnAction")));
+        }
+
+        [Fact]
         public void WheelsTakeOneSpinForADoubleTap()
         {
             EnterHome();
