@@ -74,12 +74,12 @@ public class PopupArenaManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Below one second the display is pinned to 00:00:00 and the countdown stops. registerClick
+    /// At zero or below the display is pinned to 00:00:00 and the countdown stops. registerClick
     /// runs only on the frame where timeRemain first drops below zero, and after that the first
     /// guard returns early every frame, so it fires once for each ShowRemainTime.
     /// </summary>
     private void Update() {
-        if (timeRemain < 1) {
+        if (timeRemain <= 0) {
             ShowTimeRemain(0);
             return;
         }

@@ -457,6 +457,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ArenaCountdownEndAsksToRegister()
+        {
+            Server.SetRest("/api/v1/arena/data", "{\"status\":0,\"is_regis\":0,\"user_regis\":25,\"remain_time\":1,\"chip_regis\":\"10000\",\"top_day\":[],\"top_week\":[]}");
+            EnterHome();
+            Do("click Canvas/HomeView/panelUI/Arena");
+            Assert.True(Shows("Canvas/PopupFull/panel/txtContent", "Xác nhận phí đăng ký tham gia thi đấu\n10,000"));
+        }
+
+        [Fact]
         public void ModuleSwitchesSoundAndInvitationsAndLogsOut()
         {
             EnterHome();
