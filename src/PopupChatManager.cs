@@ -239,7 +239,9 @@ public class PopupChatManager : MonoBehaviour
         if (type == 0)
         {
             int emotionId;
-            if (!int.TryParse(splits[2], out emotionId))
+            // An id outside the sprite list is dropped here, so the seat's current emotion keeps
+            // its timer.
+            if (!int.TryParse(splits[2], out emotionId) || emotionId < 0 || emotionId >= lstSpriteEmotion.Count)
             {
                 return;
             }
@@ -256,7 +258,7 @@ public class PopupChatManager : MonoBehaviour
         else if (type == 1)
         {
             int quickId;
-            if (!int.TryParse(splits[2], out quickId))
+            if (!int.TryParse(splits[2], out quickId) || quickId < 0 || quickId >= lstQuickChat.Count)
             {
                 return;
             }
