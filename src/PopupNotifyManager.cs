@@ -20,6 +20,8 @@ public class PopupNotifyManager : MonoBehaviour
 
     private static PopupNotifyManager instance;
 
+    private Tween tween;
+
     public static PopupNotifyManager Instance
     {
         get
@@ -43,9 +45,14 @@ public class PopupNotifyManager : MonoBehaviour
         rectText.anchoredPosition = new Vector2(x, 0f);
         rectText.pivot = new Vector2(1f, 0.5f);
         panel.SetActive(true);
+        // A notice still scrolling is stopped, so its completion cannot hide this one.
+        if (tween != null)
+        {
+            tween.Kill();
+        }
         // Scrolls left to -1900 over 7 s plus 1 s per 4 characters, so 23 characters take 12 s.
         // The panel hides only after all loops finish.
-        rectText.DOAnchorPos(new Vector2(-1900f, 0f), 7 + _msg.Length / 4).SetLoops(_loop).SetEase(Ease.Linear)
+        tween = rectText.DOAnchorPos(new Vector2(-1900f, 0f), 7 + _msg.Length / 4).SetLoops(_loop).SetEase(Ease.Linear)
             .OnComplete(delegate
             {
                 panel.SetActive(false);
