@@ -67,9 +67,10 @@ public class PopupInviteManager : MonoBehaviour
     public void ShowItems(GamePacket _packet)
     {
         string data = _packet.GetString("ul");
-        // An empty list returns early and leaves the rows from the last call on screen.
+        // An empty list clears the rows from the last call and returns early.
         if (string.IsNullOrEmpty(data))
         {
+            this.ClearAllitem();
             return;
         }
         string[] array = data.Split(new char[]
@@ -102,8 +103,8 @@ public class PopupInviteManager : MonoBehaviour
             long chip = long.Parse(array2[2]);
             string name = array2[3];
             int vip = int.Parse(array2[4]);
-            // i / 2 == 1 is true only for rows 2 and 3.
-            itemPlayerInviteView.Init(i / 2 == 1, id, avatar, name, chip, vip, new BaseCallBack.onCallBackInt(this.ItemChildOnClick));
+            // Every other row, from row 1, is odd.
+            itemPlayerInviteView.Init(i % 2 == 1, id, avatar, name, chip, vip, new BaseCallBack.onCallBackInt(this.ItemChildOnClick));
             this.lstId.Add(id);
         }
         this.ClearAllitem(array.Length);
