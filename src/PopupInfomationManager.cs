@@ -229,6 +229,7 @@ public class PopupInfomationManager : MonoBehaviour
 
     private void BtnCancelUpdateAvatarOnClick()
     {
+        this.imgAvatar.sprite = MyInfo.sprAvatar;
         this.SetEnablePanelRight(true, false, false);
     }
 
