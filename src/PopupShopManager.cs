@@ -546,6 +546,11 @@ public class PopupShopManager : MonoBehaviour {
 
 	#endregion
 
+	// A shop destroyed without Hide leaves the purchase event too.
+	void OnDestroy () {
+		UM_InAppPurchaseManager.OnPurchaseFlowFinishedAction -= OnPuchased;
+	}
+
 	void OnApplicationPause(bool _resume) {
 		
 	}
