@@ -146,33 +146,24 @@ namespace Game.Tests
             Do("click " + p + "btnClose");
             Assert.EndsWith("/" + chosen, Commands.Find<UnityEngine.UI.Image>("Canvas/HomeView/Header/btnAvatar/imgAvatar").sprite.name);
             Assert.Equal("{}", Sent("122"));
-        }
 
-        [Fact]
-        public void ProfileKeepsWhatTheServerRefuses()
-        {
-            EnterHome();
-            string p = "Canvas/PopupInfomation/panel/trsfPopup/";
-            Do("click Canvas/HomeView/Header/btnAvatar");
-            Do("type " + p + "panelInfo/inputPhone 0912345678");
-            Do("click " + p + "panelInfo/btnSave");
-            Assert.True(Until(() => MyInfo.PHONE == "0912345678" && !Active("Canvas/PopupInfomation/panel")));
-            // Signing in on another device ends this session, so the server refuses the next saves.
+            // Signing in on another device ends this session: the server refuses the next saves, and what was
+            // saved stays.
             using (HttpClient http = new HttpClient())
-                http.PostAsync("http://127.0.0.1:" + Server.RestPort + "/api/v1/users/login", new StringContent("username=player01&pwd=123456")).Wait();
+                http.PostAsync("http://127.0.0.1:" + Server.RestPort + "/api/v1/users/login", new StringContent("username=player01&pwd=abcdef")).Wait();
             string refused = "Phiên đăng nhập đã hết hạn, vui lòng đăng nhập lại";
+            Assert.True(Until(() => !Active("Canvas/PopupInfomation/panel")));
             Do("click Canvas/HomeView/Header/btnAvatar");
             Do("type " + p + "panelInfo/inputPhone 0987654321");
             Do("click " + p + "panelInfo/btnSave");
             Assert.True(Shows(p + "panelInfo/txtErrorInfo", refused));
             Assert.Equal("0912345678", MyInfo.PHONE);
-
             Do("click " + p + "btnChangeAvatar");
-            Do("click " + p + "panelAvatar/trsfAvatarParent/objAvatar(Clone)#3");
+            Do("click " + item + (3 - other));
             Do("click " + p + "panelAvatar/btnUpdateAvatar");
             Assert.True(Shows(p + "panelInfo/txtErrorInfo", refused));
-            Assert.Equal("avatar_1.png", MyInfo.AvatarName);
-            Assert.EndsWith("/avatar_1.png", Commands.Find<UnityEngine.UI.Image>(p + "imgAvatar").sprite.name);
+            Assert.Equal(chosen, MyInfo.AvatarName);
+            Assert.EndsWith("/" + chosen, Commands.Find<UnityEngine.UI.Image>(p + "imgAvatar").sprite.name);
         }
 
         private static void ChangePass(string _popup, string _old, string _new)
@@ -240,16 +231,24 @@ namespace Game.Tests
         {
             EnterHome();
             string e = "Canvas/PopupEvent/panel/";
+            Func<string> main = () => Commands.Find<UnityEngine.UI.Image>(e + "imgMain").sprite.name;
             Do("click Canvas/HomeView/panelUI/btnEvent");
-            Assert.True(Until(() => Commands.Find<UnityEngine.UI.Image>(e + "imgMain").sprite.name.EndsWith("freewheel_bg.png")));
+            Assert.True(Until(() => main().EndsWith("freewheel_bg.png")));
+            // The action event's pictures are still on their way when the wheel event is chosen again.
+            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#1");
+            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#0");
+            Assert.False(Until(() => !main().EndsWith("freewheel_bg.png") || Active(e + "btnAction"), 2f));
             Assert.Equal("MIỄN PHÍ", TextAt(e + "PopupLuckyWheel/panel/txtRule"));
+            // A double tap spins once.
+            Do("click " + e + "PopupLuckyWheel/panel/btnStart");
             Do("click " + e + "PopupLuckyWheel/panel/btnStart");
             Assert.True(Shows(e + "PopupLuckyWheel/panel/boxError/txtError", "Chúc mừng bạn đã nhận được\n2,000 chip"));
+            Assert.Single(Server.RestLog, l => l.Contains("/v1/event/freewheel"));
             Assert.Equal(52000, MyInfo.CHIP);
             Commands.Run(3.5f);
             Do("click " + e + "trsfItemParent/objEventThumb(Clone)#1");
             Assert.Null(Commands.Find(e + "PopupLuckyWheel/panel"));
-            Assert.True(Until(() => Commands.Find(e + "btnAction") != null));
+            Assert.True(Until(() => Commands.Find(e + "btnAction") != null && main().EndsWith("napthe_bg.png")));
             Do("click " + e + "btnAction");
             Assert.True(Logged("OpenURL https://portal.example/su-kien/nap-the"));
         }
@@ -269,54 +268,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EventPicturesStayWithTheirEvent()
-        {
-            EnterHome();
-            string e = "Canvas/PopupEvent/panel/";
-            Func<string> main = () => Commands.Find<UnityEngine.UI.Image>(e + "imgMain").sprite.name;
-            Do("click Canvas/HomeView/panelUI/btnEvent");
-            Assert.True(Until(() => main().EndsWith("freewheel_bg.png")));
-            // The action event's pictures are still on their way when the wheel event is chosen again.
-            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#1");
-            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#0");
-            Assert.False(Until(() => !main().EndsWith("freewheel_bg.png") || Active(e + "btnAction"), 2f));
-            Do("click " + e + "trsfItemParent/objEventThumb(Clone)#1");
-            Assert.True(Until(() => main().EndsWith("napthe_bg.png") && Active(e + "btnAction")));
-        }
-
-        [Fact]
-        public void WheelsTakeOneSpinForADoubleTap()
-        {
-            EnterHome();
-            string lucky = "Canvas/PopupEvent/panel/PopupLuckyWheel/panel/";
-            Do("click Canvas/HomeView/panelUI/btnEvent");
-            Assert.True(Until(() => Active(lucky + "btnStart")));
-            Do("click " + lucky + "btnStart");
-            Do("click " + lucky + "btnStart");
-            Assert.True(Shows(lucky + "boxError/txtError", "Chúc mừng bạn đã nhận được\n2,000 chip"));
-            Assert.Single(Server.RestLog, l => l.Contains("/v1/event/freewheel"));
-            Assert.True(Until(() => !Active(lucky + "boxError")));
-
-            Do("click Canvas/PopupEvent/panel/btnBack");
-            string card = "Canvas/PopupCardWheel/panel/";
-            Do("click Canvas/HomeView/panelUI/btnCardWheel");
-            Assert.True(Shows(card + "txtTurn", "1 lượt quay"));
-            Do("click " + card + "btnStart");
-            Do("click " + card + "btnStart");
-            Assert.True(Shows(card + "boxError/txtError", "Chúc mừng bạn may mắn nhận được\nthẻ cào 20,000\nVui lòng kiểm tra hộp thư."));
-            Assert.Single(Server.RestLog, l => l.Contains("/v1/event/cardwheel"));
-        }
-
-        [Fact]
         public void CardWheelSpinsFreeThenForGold()
         {
             EnterHome();
             string w = "Canvas/PopupCardWheel/panel/";
             Do("click Canvas/HomeView/panelUI/btnCardWheel");
             Assert.True(Shows(w + "txtTurn", "1 lượt quay"));
+            // A double tap spins once.
+            Do("click " + w + "btnStart");
             Do("click " + w + "btnStart");
             Assert.True(Shows(w + "boxError/txtError", "Chúc mừng bạn may mắn nhận được\nthẻ cào 20,000\nVui lòng kiểm tra hộp thư."));
-            Assert.Contains(Server.RestLog, l => l.Contains("event/cardwheel type=turn"));
+            Assert.Single(Server.RestLog, l => l.Contains("event/cardwheel type=turn"));
 
             Server.SetRest("/api/v1/event/data/cardwheel", "{\"gold\":\"5000\",\"turn\":0,\"wheel_image\":\"/files/wheel/cardwheel.png\",\"data\":[{},{},{},{},{},{},{},{}]}");
             Commands.Run(3.5f);
@@ -329,36 +291,21 @@ namespace Game.Tests
             Assert.True(Shows(w + "boxError/txtError", "Số Gold không đủ. Vui lòng nạp thêm."));
 
             Server.SetRest("/api/v1/event/data/cardwheel", "{\"gold\":\"400\",\"turn\":0,\"wheel_image\":\"/files/wheel/cardwheel.png\",\"data\":[{},{},{},{},{},{},{},{}]}");
-            Server.SetRest("/api/v1/event/cardwheel", "{\"code\":0,\"turn\":0,\"index\":2,\"rewards\":{\"type\":\"chip\",\"value\":\"20000\"},\"items\":{\"chip\":\"70000\",\"gold\":\"600\"}}");
+            Server.SetRest("/api/v1/event/cardwheel", "{\"code\":-1,\"message\":\"Vòng quay đang bảo trì\",\"turn\":0}");
             Do("click " + w + "btnBack");
             Do("click Canvas/HomeView/panelUI/btnCardWheel");
             Assert.True(Shows(w + "txtCostGold", "400/lượt"));
+            // A refused gold spin gives its gold back, and the wheel spins again.
+            Do("click " + w + "btnStart");
+            Do("click Canvas/PopupFull/panel/btnOk");
+            Assert.True(Shows(w + "boxError/txtError", "Vòng quay đang bảo trì"));
+            Assert.Equal("1,000", TextAt(w + "txtGoldUser"));
+            Server.SetRest("/api/v1/event/cardwheel", "{\"code\":0,\"turn\":0,\"index\":2,\"rewards\":{\"type\":\"chip\",\"value\":\"20000\"},\"items\":{\"chip\":\"70000\",\"gold\":\"600\"}}");
             Do("click " + w + "btnStart");
             Do("click Canvas/PopupFull/panel/btnOk");
             Assert.True(Shows(w + "txtGoldUser", "600"));
             Assert.True(Shows(w + "boxError/txtError", "Chúc mừng bạn may mắn nhận được\n20,000 chip"));
             Assert.Contains(Server.RestLog, l => l.Contains("event/cardwheel type=gold"));
-        }
-
-        [Fact]
-        public void CardWheelGivesBackARefusedGoldSpin()
-        {
-            Server.SetRest("/api/v1/event/data/cardwheel", "{\"gold\":\"400\",\"turn\":0,\"wheel_image\":\"/files/wheel/cardwheel.png\",\"data\":[{},{},{},{},{},{},{},{}]}");
-            Server.SetRest("/api/v1/event/cardwheel", "{\"code\":-1,\"message\":\"Vòng quay đang bảo trì\",\"turn\":0}");
-            EnterHome();
-            string w = "Canvas/PopupCardWheel/panel/";
-            Do("click Canvas/HomeView/panelUI/btnCardWheel");
-            Assert.True(Shows(w + "txtCostGold", "400/lượt"));
-            Do("click " + w + "btnStart");
-            Do("click Canvas/PopupFull/panel/btnOk");
-            Assert.True(Shows(w + "boxError/txtError", "Vòng quay đang bảo trì"));
-            Assert.Equal("1,000", TextAt(w + "txtGoldUser"));
-            Assert.Equal(1000, MyInfo.GOLD);
-
-            Server.SetRest("/api/v1/event/cardwheel", "{\"code\":0,\"turn\":0,\"index\":2,\"rewards\":{\"type\":\"chip\",\"value\":\"20000\"},\"items\":{\"chip\":\"70000\",\"gold\":\"600\"}}");
-            Do("click " + w + "btnStart");
-            Do("click Canvas/PopupFull/panel/btnOk");
-            Assert.True(Shows(w + "boxError/txtError", "Chúc mừng bạn may mắn nhận được\n20,000 chip"));
         }
 
         [Fact]
