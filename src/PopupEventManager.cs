@@ -294,6 +294,7 @@ public class PopupEventManager : MonoBehaviour
         Texture2D mainImage1 = www1.texture;
         // Uses the whole texture, pivoted at its centre.
         Sprite spr = Sprite.Create(mainImage1, new Rect(0, 0, mainImage1.width, mainImage1.height), new Vector2(0.5f, 0.5f));
+        www1.Dispose();
         _spr1(spr);
     }
 }
