@@ -278,8 +278,7 @@ public class PopupInfomationManager : MonoBehaviour
         // the server's message shows on the info panel.
         if (!string.IsNullOrEmpty(jSONNode["code"].Value))
         {
-            this.imgAvatar.sprite = MyInfo.sprAvatar;
-            this.SetEnablePanelRight(true, false, false);
+            this.BtnCancelUpdateAvatarOnClick();
             this.ShowErrorInfo(jSONNode["message"].Value);
             return;
         }
