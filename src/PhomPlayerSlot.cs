@@ -196,14 +196,7 @@ public class PhomPlayerSlot : PhomSlot
         {
             // scrollIndex is the hand's end when no card followed the third meld, so that meld runs
             // to the end of the hand.
-            if (scrollIndex != 0)
-            {
-                meld3Range = scrollIndex - set3StarterIndex;
-            }
-            else
-            {
-                meld3Range = HandZone.transform.childCount - 3 - set3StarterIndex;
-            }
+            meld3Range = scrollIndex - set3StarterIndex;
         }
         float borderInterval = 126f;
 
