@@ -70,7 +70,7 @@ public class TLMNRoomController : MonoBehaviour
 
     Queue<GamePacket> GamePacketQueue = new Queue<GamePacket>();
 
-    bool isShowingButonFourPair = false;
+    bool isShowingButtonFourPair = false;
 
     private void Awake()
     {
@@ -120,7 +120,7 @@ public class TLMNRoomController : MonoBehaviour
         }
         seconds -= elapsedTime;
         // Only counts enemies; the countdown runs only when at least one other player is seated.
-        if(CountCurentPlayer() >= 1)
+        if(CountCurrentPlayer() >= 1)
         {
             countDownCoroutine = StartCoroutine(CountDownTimeToStartGame(seconds));
         }
@@ -135,7 +135,7 @@ public class TLMNRoomController : MonoBehaviour
         statusTextObject.SetActive(true);
         while(timeDelay > 0)
         {
-            if(CountCurentPlayer() < 1)
+            if(CountCurrentPlayer() < 1)
             {
                 break;
             }
@@ -245,14 +245,14 @@ public class TLMNRoomController : MonoBehaviour
             c.transform.SetParent(sentCardObject.transform);
         }
 
-        float cartInterval = 46f;
+        float cardInterval = 46f;
         // The cards move in the pile's own space, whose centre is its origin.
         Vector3 center = Vector3.zero;
-        float moveStart = center.x - sentCardObject.transform.childCount / 2 * cartInterval;
+        float moveStart = center.x - sentCardObject.transform.childCount / 2 * cardInterval;
         foreach(Transform card in sentCardObject.transform)
         {
             card.DOLocalMove(new Vector3(moveStart, center.y), 0.1f);
-            moveStart += cartInterval;
+            moveStart += cardInterval;
         }
     }
 
@@ -280,7 +280,7 @@ public class TLMNRoomController : MonoBehaviour
 					GamePacketQueue.Enqueue(param);
                 break;
 			case ("5"):
-				LoadWatingRoom(param);
+				LoadWaitingRoom(param);
 				break;
 			case ("44"):
 				RspGetPlayersInvite(param);
@@ -764,10 +764,10 @@ public class TLMNRoomController : MonoBehaviour
         // shown for interrupting.
         if(userSendId == MyInfo.SFS_ID && type == 6)
         {
-            isShowingButonFourPair = false;
+            isShowingButtonFourPair = false;
         }
 
-        if (isShowingButonFourPair == true)
+        if (isShowingButtonFourPair == true)
         {
             player.buttonsGroup.SetActive(true);
             if (userActive == MyInfo.SFS_ID)
@@ -914,7 +914,7 @@ public class TLMNRoomController : MonoBehaviour
             }
         }
 
-        if (isShowingButonFourPair == true)
+        if (isShowingButtonFourPair == true)
         {
             player.buttonsGroup.SetActive(true);
             if (userActive == MyInfo.SFS_ID)
@@ -1037,7 +1037,7 @@ public class TLMNRoomController : MonoBehaviour
     /// </summary>
     void TurnOnSendCardButton(GamePacket param)
     {
-        isShowingButonFourPair = true;
+        isShowingButtonFourPair = true;
         player.buttonsGroup.SetActive(true);
         player.passBtn.SetActive(false);
         HandleNextWork();
@@ -1045,7 +1045,7 @@ public class TLMNRoomController : MonoBehaviour
 
     void WaitForFourPairSequence(GamePacket param)
     {
-        if(isShowingButonFourPair == false)
+        if(isShowingButtonFourPair == false)
         {
             player.buttonsGroup.SetActive(false);
         }
@@ -1090,12 +1090,12 @@ public class TLMNRoomController : MonoBehaviour
             p.buttonsGroup.SetActive(true);
             p.passBtn.SetActive(!isNewRound);
         }
-        else if(isShowingButonFourPair == true)
+        else if(isShowingButtonFourPair == true)
         {
             this.player.buttonsGroup.SetActive(false);
         }
 
-        isShowingButonFourPair = false;
+        isShowingButtonFourPair = false;
 
         HandleNextWork();
     }
@@ -1176,7 +1176,7 @@ public class TLMNRoomController : MonoBehaviour
                 }
                 else
                 {
-                    HightLightPlayerSpecialCard(cardList, specialCards);
+                    HighLightPlayerSpecialCard(cardList, specialCards);
                 }
 
                 //If 13 die, show the special image.
@@ -1286,7 +1286,7 @@ public class TLMNRoomController : MonoBehaviour
         image.gameObject.SetActive(true);
     }
 
-    void HightLightPlayerSpecialCard(string[] cardList, string[] specialCards)
+    void HighLightPlayerSpecialCard(string[] cardList, string[] specialCards)
     {
         List<Card> playerCards = new List<Card>();
         foreach (string s in cardList)
@@ -1497,7 +1497,7 @@ public class TLMNRoomController : MonoBehaviour
         }
     }
 
-    int CountCurentPlayer()
+    int CountCurrentPlayer()
     {
         int count = 0;
         foreach(TLMNEnemyPlayer p in enemies)
@@ -1596,7 +1596,7 @@ public class TLMNRoomController : MonoBehaviour
 	/// <summary>
 	/// Game id 3 goes to its own scene; every other id goes to the waiting room.
 	/// </summary>
-	void LoadWatingRoom(GamePacket param)
+	void LoadWaitingRoom(GamePacket param)
 	{
 		int gid = param.GetInt("gid");
 		GameHelper.currentGid = gid;
