@@ -186,13 +186,13 @@ public class TLMNRoomController : MonoBehaviour
             foreach (ITLMNPlayer iPlayer in players)
             {
                 TLMNBasePlayer p = iPlayer as TLMNBasePlayer;
-                GameObject temp = Instantiate(cardBack);
-                temp.SetActive(true);
-                temp.transform.SetParent(deck.transform);
-                temp.transform.localScale = new Vector3(1.5f, 1.5f, 1);
-                temp.transform.DOMove(p.sampleCard.transform.position, 0.4f).SetEase(Ease.Linear);
-                temp.transform.DOScale(Vector3.one, 0.4f);
-                Destroy(temp, 0.4f);
+                GameObject flyingCard = Instantiate(cardBack);
+                flyingCard.SetActive(true);
+                flyingCard.transform.SetParent(deck.transform);
+                flyingCard.transform.localScale = new Vector3(1.5f, 1.5f, 1);
+                flyingCard.transform.DOMove(p.sampleCard.transform.position, 0.4f).SetEase(Ease.Linear);
+                flyingCard.transform.DOScale(Vector3.one, 0.4f);
+                Destroy(flyingCard, 0.4f);
                 yield return new WaitForSeconds(0.01f);
             }
         }
@@ -1193,9 +1193,9 @@ public class TLMNRoomController : MonoBehaviour
         {
             string[] immediateWinPlayer = param.GetString("wp").Split('$');
 
-            foreach(string w in immediateWinPlayer)
+            foreach(string winnerInfo in immediateWinPlayer)
             {
-                string[] immediate = w.Split('#');
+                string[] immediate = winnerInfo.Split('#');
                 TLMNBasePlayer playerChange = GetPlayerBySFSId(int.Parse(immediate[0]));
                 if (playerChange == null)
                 {
@@ -1289,9 +1289,9 @@ public class TLMNRoomController : MonoBehaviour
     void HighLightPlayerSpecialCard(string[] cardList, string[] specialCards)
     {
         List<Card> playerCards = new List<Card>();
-        foreach (string s in cardList)
+        foreach (string cardIdText in cardList)
         {
-            int cardId = int.Parse(s); 
+            int cardId = int.Parse(cardIdText); 
             if(player.cards.ContainsKey(cardId))
             {
                 playerCards.Add(player.cards[cardId]);
@@ -1309,13 +1309,13 @@ public class TLMNRoomController : MonoBehaviour
 
         Transform parent = player.cardGroup.transform;
 
-        foreach (string s in cardList)
+        foreach (string cardIdText in cardList)
         {
-            if(s.Equals(string.Empty))
+            if(cardIdText.Equals(string.Empty))
             {
                 continue;
             }
-            Card c = deck.cards[int.Parse(s)];
+            Card c = deck.cards[int.Parse(cardIdText)];
             c.transform.SetParent(parent);
             c.transform.localPosition = Vector3.zero;
             c.transform.localScale = new Vector3(0.8f, 0.8f);
@@ -1337,16 +1337,16 @@ public class TLMNRoomController : MonoBehaviour
         List<Card> res = new List<Card>();
         bool twoAppeared = false;
 
-        foreach (string t in specialCards)
+        foreach (string specialType in specialCards)
         {
-            if (t.Equals(string.Empty))
+            if (specialType.Equals(string.Empty))
             {
                 continue;
             }
             
             List<Card> specialCard = new List<Card>();
 
-            switch (int.Parse(t))
+            switch (int.Parse(specialType))
             {
                 case (4):
                     specialCard = TLMNUtilities.FindFourOfAKind(playerCards);
@@ -1625,8 +1625,8 @@ public class TLMNRoomController : MonoBehaviour
     /// </summary>
     public void OnPublicMsg(string _msg)
     {
-        string[] _arr = _msg.Split('#');
-        int _id = int.Parse(_arr[0]);
+        string[] _parts = _msg.Split('#');
+        int _id = int.Parse(_parts[0]);
         int index;
 		if (_id == MyInfo.SFS_ID)
 		{
