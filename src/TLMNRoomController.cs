@@ -392,7 +392,7 @@ public class TLMNRoomController : MonoBehaviour
                 popupAlert.Show("Bạn bị mời ra khỏi bàn vì không đủ tiền, vui lòng nạp thêm!", 
                     delegate {
                         GamePacket gp = new GamePacket("5");
-                        gp.Put("gid", 5);
+                        gp.Put("gid", (int)GAMEID.TLMN);
                         sfs.SendZoneRequest(gp);
                     });
             }
@@ -695,7 +695,7 @@ public class TLMNRoomController : MonoBehaviour
         // Value of 15 picks the special sound.
         switch (type)
         {
-            case (0):
+            case ((int)TLMNCardType.Single):
                 if (deck.cards[cardsList[0]].Value == 15)
                 {
                     SoundManager.PlaySound("Sounds/TienLen/HeoNe");
@@ -705,7 +705,7 @@ public class TLMNRoomController : MonoBehaviour
                     SoundManager.PlaySound("Sounds/Common/Danh1La");
                 }
                 break;
-            case (1):
+            case ((int)TLMNCardType.Pair):
                 if (deck.cards[cardsList[0]].Value == 15)
                 {
                     SoundManager.PlaySound("Sounds/TienLen/DoiHeo");
@@ -728,13 +728,13 @@ public class TLMNRoomController : MonoBehaviour
                 }
 
                 break;
-            case (4):
+            case ((int)TLMNCardType.FourOfAKind):
                 SoundManager.PlaySound("Sounds/TienLen/TuQuy");
                 break;
-            case (5):
+            case ((int)TLMNCardType.ThreePairSequence):
                 SoundManager.PlaySound("Sounds/TienLen/3DoiThong");
                 break;
-            case (6):
+            case ((int)TLMNCardType.FourPairSequence):
                 SoundManager.PlaySound("Sounds/TienLen/4DoiThong");
                 break;
             case (15):
@@ -762,7 +762,7 @@ public class TLMNRoomController : MonoBehaviour
 
         // A four-pair-sequence play by the local player ends the window in which the buttons stay
         // shown for interrupting.
-        if(userSendId == MyInfo.SFS_ID && type == 6)
+        if(userSendId == MyInfo.SFS_ID && type == (int)TLMNCardType.FourPairSequence)
         {
             isShowingButtonFourPair = false;
         }
@@ -1348,13 +1348,13 @@ public class TLMNRoomController : MonoBehaviour
 
             switch (int.Parse(specialType))
             {
-                case (4):
+                case ((int)TLMNCardType.FourOfAKind):
                     specialCard = TLMNUtilities.FindFourOfAKind(playerCards);
                     break;
-                case (5):
+                case ((int)TLMNCardType.ThreePairSequence):
                     specialCard = TLMNUtilities.FindThreePairInSequence(playerCards);
                     break;
-                case (6):
+                case ((int)TLMNCardType.FourPairSequence):
                     specialCard = TLMNUtilities.FindFourPairInSequence(playerCards);
                     break;
                 case (17):
@@ -1482,7 +1482,7 @@ public class TLMNRoomController : MonoBehaviour
         {
             LoadingManager.Instance.ENABLE = true;
             GamePacket gp = new GamePacket("5");
-            gp.Put("gid", 5);
+            gp.Put("gid", (int)GAMEID.TLMN);
             sfs.SendZoneRequest(gp);
         }
         else
@@ -1600,7 +1600,7 @@ public class TLMNRoomController : MonoBehaviour
 	{
 		int gid = param.GetInt("gid");
 		GameHelper.currentGid = gid;
-		if (gid == 3)
+		if (gid == (int)GAMEID.TaiXiu)
 		{
             GameHelper.ChangeScene(GameScene.TaiXiuScene);
 		}
