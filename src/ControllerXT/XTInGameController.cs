@@ -852,14 +852,14 @@ namespace ControllerXT
 
             CurrentHandCardsCount++;
             BetCurrent = 0;
-            var arrayId = _param.GetString("ul");
-            var arrayCard = _param.GetString("cl");
+            var idsString = _param.GetString("ul");
+            var cardsString = _param.GetString("cl");
             int idNextTurn = _param.GetInt("auid");
 
-            var Ids = arrayId.Split('#');
-            var Cards = arrayCard.Split('#');
-            var userIds = CastInt(Ids);
-            var arrCards = CastInt(Cards);
+            var ids = idsString.Split('#');
+            var cards = cardsString.Split('#');
+            var userIds = CastInt(ids);
+            var arrCards = CastInt(cards);
             int[] posClients = new int[userIds.Length];
             for (int i = 0; i < userIds.Length; i++)
             {
@@ -1136,29 +1136,29 @@ namespace ControllerXT
                     CardView.SetEnableBackCard(pos, false);
                     CardView.SetEnableBackCard(pos, false);
 
-                    string info1 = "Pos " + pos + ": ";
+                    string handInfo = "Pos " + pos + ": ";
                     for (int j = 0; j < 5; j++)
                     {
-                        info1 += (MBGameHelper.GoodID(HandCardsAll[pos][j])).ToString() + " _" ;
+                        handInfo += (MBGameHelper.GoodID(HandCardsAll[pos][j])).ToString() + " _" ;
 
                     }
-                    Debug.Log("HandCard pos " + pos + " - " +  info1);
+                    Debug.Log("HandCard pos " + pos + " - " +  handInfo);
                     XTType type = XTUtils.getCardsType(GetHandCards(HandCardsAll[pos]));
                     InfoAllView[pos].ShowValueHandCards(type);
 
-                    bool[] indexSucess = XTUtils.GetIndexSuccess(type, GetHandCards(HandCardsAll[pos]));
-                    CardView.ShowDarkLightCard(pos, indexSucess);
+                    bool[] indexSuccess = XTUtils.GetIndexSuccess(type, GetHandCards(HandCardsAll[pos]));
+                    CardView.ShowDarkLightCard(pos, indexSuccess);
 
-                    string info = "POS " + pos.ToString() + " TYPE - "
+                    string typeInfo = "POS " + pos.ToString() + " TYPE - "
                         + type.ToString() + " ___ ";
-                    for (int j = 0; j < indexSucess.Length; j++)
+                    for (int j = 0; j < indexSuccess.Length; j++)
                     {
-                        if (indexSucess[j])
+                        if (indexSuccess[j])
                         {
-                            info += " - " + j;
+                            typeInfo += " - " + j;
                         }
                     }
-                    Debug.Log(info);
+                    Debug.Log(typeInfo);
                 }
                 Wait(true, OnFinishResult, 10f);
             }
