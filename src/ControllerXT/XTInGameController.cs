@@ -366,32 +366,32 @@ namespace ControllerXT
         public void RaiseOnClick()
         {
             PlaySound();
-            RqActionRaise(1);
+            RqActionRaise((int)ConstXT.XTAction.Raise);
         }
         public void CallOnClick()
         {
             PlaySound();
-            RqActionRaise(1);
+            RqActionRaise((int)ConstXT.XTAction.Raise);
         }
         public void RaiseMulti2OnClick()
         {
             PlaySound();
-            RqActionRaise(2);
+            RqActionRaise((int)ConstXT.XTAction.RaiseMulti2);
         }
         public void RaisePart4OnClick()
         {
             PlaySound();
-            RqActionRaise(3);
+            RqActionRaise((int)ConstXT.XTAction.RaisePart4);
         }
         public void RaisePart2OnClick()
         {
             PlaySound();
-            RqActionRaise(4);
+            RqActionRaise((int)ConstXT.XTAction.RaisePart2);
         }
         public void RaiseAllOnClick()
         {
             PlaySound();
-            RqActionRaise(5);
+            RqActionRaise((int)ConstXT.XTAction.RaiseAll);
         }
         public void BtnInviteOnClick()
         {
@@ -1021,7 +1021,7 @@ namespace ControllerXT
 
                 InfoAll[pos].Chip -= BetCurrent;
 
-                if (action == 1)
+                if (action == (int)ConstXT.XTAction.Raise)
                 {
                     if(isRaised)
                     { 
