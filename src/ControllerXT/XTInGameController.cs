@@ -1506,7 +1506,7 @@ namespace ControllerXT
             StartCoroutine(ActionDelay(_isDelay, _onFinish, _time));
         }
 
-        int Card(int _newID)
+        int CardIndex(int _newID)
         {
             int type = _newID / 10;
             int chat = _newID % 10;
