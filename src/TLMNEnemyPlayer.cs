@@ -79,10 +79,10 @@ public class TLMNEnemyPlayer : TLMNBasePlayer
 		sfsId = int.Parse (info [0]);
 		userId = info [1];
 		chip = long.Parse (info [3]);
-		var name = info [2];
+		var playerName = info [2];
 		var avatarId = info [4];
 		var vipId = info [5];
-		displayName.text = name;
+		displayName.text = playerName;
 		gold.text = Utilities.GetStringMoneyByLong (chip);
 		avatar.sprite = DataHelper.GetAvatar (avatarId);
 		avatarBoder.sprite = DataHelper.GetVip (int.Parse (vipId));
