@@ -41,10 +41,10 @@ public class PopupInviteManager : MonoBehaviour
         SoundManager.PlaySound("Sounds/Common/Click");
         // Removes the clicked row so the same player is not invited twice, and keeps lstId in step
         // with the children.
-        int num = this.lstId.IndexOf(_id);
-        if (num > -1 && num < this.trsfItemParent.childCount)
+        int index = this.lstId.IndexOf(_id);
+        if (index > -1 && index < this.trsfItemParent.childCount)
         {
-            UnityEngine.Object.Destroy(this.trsfItemParent.GetChild(num).gameObject);
+            UnityEngine.Object.Destroy(this.trsfItemParent.GetChild(index).gameObject);
             this.lstId.Remove(_id);
         }
         GameObject.FindGameObjectWithTag("GameController").SendMessage("ItemPlayerInviteOnClick", _id);
@@ -73,12 +73,12 @@ public class PopupInviteManager : MonoBehaviour
             this.ClearAllitem();
             return;
         }
-        string[] array = data.Split(new char[]
+        string[] players = data.Split(new char[]
 		{
 			'$'
 		});
         this.lstId = new List<int>();
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < players.Length; i++)
         {
             ItemPlayerInviteView itemPlayerInviteView;
             // Reuses existing rows before creating new ones, then removes the surplus after the
@@ -89,25 +89,25 @@ public class PopupInviteManager : MonoBehaviour
             }
             else
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.objItemPlayer);
-                gameObject.transform.SetParent(this.trsfItemParent);
-                gameObject.transform.localScale = Vector3.one;
-                itemPlayerInviteView = gameObject.GetComponent<ItemPlayerInviteView>();
+                GameObject itemObject = UnityEngine.Object.Instantiate<GameObject>(this.objItemPlayer);
+                itemObject.transform.SetParent(this.trsfItemParent);
+                itemObject.transform.localScale = Vector3.one;
+                itemPlayerInviteView = itemObject.GetComponent<ItemPlayerInviteView>();
             }
-            string[] array2 = array[i].Split(new char[]
+            string[] fields = players[i].Split(new char[]
 			{
 				'#'
 			});
-            int id = int.Parse(array2[0]);
-            string avatar = array2[1];
-            long chip = long.Parse(array2[2]);
-            string name = array2[3];
-            int vip = int.Parse(array2[4]);
+            int id = int.Parse(fields[0]);
+            string avatar = fields[1];
+            long chip = long.Parse(fields[2]);
+            string name = fields[3];
+            int vip = int.Parse(fields[4]);
             // Every other row, from row 1, is odd.
             itemPlayerInviteView.Init(i % 2 == 1, id, avatar, name, chip, vip, new BaseCallBack.onCallBackInt(this.ItemChildOnClick));
             this.lstId.Add(id);
         }
-        this.ClearAllitem(array.Length);
+        this.ClearAllitem(players.Length);
     }
 
     public void Hide()
