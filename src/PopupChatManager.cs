@@ -18,7 +18,7 @@ public class PopupChatManager : MonoBehaviour
     /// Field separator of the chat wire format: sender id, type (0 emotion, 1 quick phrase, 2 free
     /// text), payload.
     /// </summary>
-    private const string _Z_ = "#";
+    private const string SEPARATOR = "#";
     [SerializeField]
     private GameObject panel;
 
@@ -183,8 +183,8 @@ public class PopupChatManager : MonoBehaviour
         int id = MyInfo.SFS_ID;
         int type = 0;
         // For example SFS_ID 13 and emotion 1 give "13#0#1".
-        string msg = id.ToString() + _Z_
-            + type + _Z_
+        string msg = id.ToString() + SEPARATOR
+            + type + SEPARATOR
             + _id.ToString();
         SFS.Instance.SendPublicMsg(msg);
     }
@@ -194,8 +194,8 @@ public class PopupChatManager : MonoBehaviour
     {
         int id = MyInfo.SFS_ID;
         int type = 1;
-        string msg = id.ToString() + _Z_
-            + type + _Z_
+        string msg = id.ToString() + SEPARATOR
+            + type + SEPARATOR
             + _index.ToString();
         SFS.Instance.SendPublicMsg(msg);
     }
@@ -205,8 +205,8 @@ public class PopupChatManager : MonoBehaviour
     {
         int id = MyInfo.SFS_ID;
         int type = 2;
-        string msg = id.ToString() + _Z_
-            + type + _Z_
+        string msg = id.ToString() + SEPARATOR
+            + type + SEPARATOR
             + _msg;
         SFS.Instance.SendPublicMsg(msg);
     }
@@ -225,7 +225,7 @@ public class PopupChatManager : MonoBehaviour
         }
         // Limited to 3 parts so a free-text message may itself contain '#'; "1#2#a#b" keeps "a#b"
         // as the text.
-        string[] splits = _msg.Split(_Z_.ToCharArray(), 3);
+        string[] splits = _msg.Split(SEPARATOR.ToCharArray(), 3);
         if (splits.Length < 3)
         {
             return;
