@@ -180,10 +180,10 @@ public class PopupChatManager : MonoBehaviour
     // 13#0#1
     private void RqChatEmotion(int _id)
     {
-        int id = MyInfo.SFS_ID;
+        int senderId = MyInfo.SFS_ID;
         int type = 0;
         // For example SFS_ID 13 and emotion 1 give "13#0#1".
-        string msg = id.ToString() + SEPARATOR
+        string msg = senderId.ToString() + SEPARATOR
             + type + SEPARATOR
             + _id.ToString();
         SFS.Instance.SendPublicMsg(msg);
@@ -192,9 +192,9 @@ public class PopupChatManager : MonoBehaviour
     // 12#1#0
     private void RqQuickChat(int _index)
     {
-        int id = MyInfo.SFS_ID;
+        int senderId = MyInfo.SFS_ID;
         int type = 1;
-        string msg = id.ToString() + SEPARATOR
+        string msg = senderId.ToString() + SEPARATOR
             + type + SEPARATOR
             + _index.ToString();
         SFS.Instance.SendPublicMsg(msg);
@@ -203,9 +203,9 @@ public class PopupChatManager : MonoBehaviour
     // 8#2#Xin chao cac ban
     private void RqChatFree(string _msg)
     {
-        int id = MyInfo.SFS_ID;
+        int senderId = MyInfo.SFS_ID;
         int type = 2;
-        string msg = id.ToString() + SEPARATOR
+        string msg = senderId.ToString() + SEPARATOR
             + type + SEPARATOR
             + _msg;
         SFS.Instance.SendPublicMsg(msg);
@@ -230,9 +230,9 @@ public class PopupChatManager : MonoBehaviour
         {
             return;
         }
-        int id;
+        int senderId;
         int type;
-        if (!int.TryParse(splits[0], out id) || !int.TryParse(splits[1], out type))
+        if (!int.TryParse(splits[0], out senderId) || !int.TryParse(splits[1], out type))
         {
             return;
         }
