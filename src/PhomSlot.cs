@@ -75,7 +75,7 @@ public abstract class PhomSlot : MonoBehaviour
 	{
 		string[] dataArr = slotInfo.Split('|');
 
-		SfsId = int.Parse(dataArr[0].ToString());
+		SfsId = int.Parse(dataArr[0]);
 		UserId = dataArr[1];
 	}
 
@@ -88,10 +88,10 @@ public abstract class PhomSlot : MonoBehaviour
 		string[] dataArr = slotInfo.Split('|');
 		UserName.text = dataArr[2];
 
-		long moneyMine = long.Parse(dataArr[3]);
+		long money = long.Parse(dataArr[3]);
 		string avatar = dataArr[4];
 
-		Gold.text = Utilities.GetStringMoneyByLong(moneyMine);
+		Gold.text = Utilities.GetStringMoneyByLong(money);
 		Avatar.sprite = DataHelper.GetAvatar(avatar);
         AvatarBorder.sprite = DataHelper.GetVip(int.Parse(dataArr[14]));
 
@@ -111,7 +111,7 @@ public abstract class PhomSlot : MonoBehaviour
 
 		// The card back is only a visual placeholder; it is destroyed after 0.4 s, the same time
 		// as the move, so it disappears on arrival.
-		GameObject fakeCardBack = Instantiate(PhomRoomController.Instance.SingleCardBack) as GameObject;
+		GameObject fakeCardBack = Instantiate(PhomRoomController.Instance.SingleCardBack);
 		fakeCardBack.transform.SetParent(PhomRoomController.Instance.Deck.transform);
 		fakeCardBack.transform.localPosition = Vector3.zero;
 		fakeCardBack.transform.localScale = new Vector3(1, 1, 1);
