@@ -475,8 +475,8 @@ public class PhomUtil : MonoBehaviour {
 		
 		List<SentGroup> sentGroups = new List<SentGroup>();
 		
-		List<string> strSentGroup = strSentGroups.Split(':').ToList();
-		foreach (string strSentGroupDetail in strSentGroup) {
+		List<string> strSentGroupsDetail = strSentGroups.Split(':').ToList();
+		foreach (string strSentGroupDetail in strSentGroupsDetail) {
 			SentGroup sentGroup = new SentGroup();
 			
 			List<string> strSentGroupDetailArr = strSentGroupDetail.Split(';').ToList();
@@ -548,11 +548,11 @@ public class PhomUtil : MonoBehaviour {
 	}
 
 	public static List<int> ConvertCardsToIds(List<PhomCard> cards) {
-		List<int> clone = new List<int>();
+		List<int> ids = new List<int>();
 		foreach (PhomCard card in cards) {
-			clone.Add(card.Id);
+			ids.Add(card.Id);
 		}
-		return clone;
+		return ids;
 	}
 	
 	public static void Print(PhomCard card) {
