@@ -421,8 +421,7 @@ public class TaiXiuRoomController : MonoBehaviour
 			IsGettedMoneyList = new List<bool>();
 			// "gr" is split on '#'. Field 1 is the amount won, field 2 is the chip balance after
 			// the round, and field 0 holds the per-bet results parsed in AnimatePlayerGetAllMoney.
-			long changedMoney = GetChangedMoney(gameResult);
-			long winMoney = changedMoney;
+			long winMoney = GetChangedMoney(gameResult);
 			StartCoroutine(AnimatePlayerGetAllMoney(winMoney));
 			LastWonMoney = winMoney;
 			LastBettedMoney = PlayerBettedMoney;
