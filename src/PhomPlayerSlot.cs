@@ -91,10 +91,10 @@ public class PhomPlayerSlot : PhomSlot
             }
         }
 
-        int prevPosIndex = -1;
-        int set1StarterIndex = -1;
-        int set2StarterIndex = -1;
-        int set3StarterIndex = -1;
+        int prevMeldOrder = -1;
+        int meld1StarterIndex = -1;
+        int meld2StarterIndex = -1;
+        int meld3StarterIndex = -1;
         // The end of the melds: the hand's end unless a card outside them follows.
         int scrollIndex = HandZone.transform.childCount - 3;
         // The first three HandZone children are not cards, hence the -3 and the i + 3 offset
@@ -103,27 +103,27 @@ public class PhomPlayerSlot : PhomSlot
         {
             PhomCard phomCard = HandZone.transform.GetChild(i + 3).GetComponent<PhomCard>();
             phomCard.transform.localScale = new Vector3(1, 1, 1);
-            int curPosIndex = PhomUtil.GetMeldOrder(HandZone.transform.GetChild(i + 3).GetComponent<PhomCard>().Id, Combination);
+            int curMeldOrder = PhomUtil.GetMeldOrder(HandZone.transform.GetChild(i + 3).GetComponent<PhomCard>().Id, Combination);
 
             // Records the first index of each meld group; the first index with an order past 2 is
             // stored in scrollIndex as the end of the melds.
-            if (curPosIndex != prevPosIndex)
+            if (curMeldOrder != prevMeldOrder)
             {
-                switch (curPosIndex)
+                switch (curMeldOrder)
                 {
                     case 0:
                         {
-                            set1StarterIndex = i;
+                            meld1StarterIndex = i;
                             break;
                         }
                     case 1:
                         {
-                            set2StarterIndex = i;
+                            meld2StarterIndex = i;
                             break;
                         }
                     case 2:
                         {
-                            set3StarterIndex = i;
+                            meld3StarterIndex = i;
                             break;
                         }
                     default:
@@ -132,7 +132,7 @@ public class PhomPlayerSlot : PhomSlot
                             break;
                         }
                 }
-                prevPosIndex = curPosIndex;
+                prevMeldOrder = curMeldOrder;
             }
         }
 
@@ -170,37 +170,37 @@ public class PhomPlayerSlot : PhomSlot
         float meld1Range = 0;
         float meld2Range = 0;
         float meld3Range = 0;
-        if (set1StarterIndex != -1)
+        if (meld1StarterIndex != -1)
         {
-            if (set2StarterIndex != -1)
+            if (meld2StarterIndex != -1)
             {
-                meld1Range = set2StarterIndex - set1StarterIndex;
+                meld1Range = meld2StarterIndex - meld1StarterIndex;
             }
             else
             {
-                meld1Range = scrollIndex - set1StarterIndex;
+                meld1Range = scrollIndex - meld1StarterIndex;
             }
         }
-        if (set2StarterIndex != -1)
+        if (meld2StarterIndex != -1)
         {
-            if (set3StarterIndex != -1)
+            if (meld3StarterIndex != -1)
             {
-                meld2Range = set3StarterIndex - set2StarterIndex;
+                meld2Range = meld3StarterIndex - meld2StarterIndex;
             }
             else
             {
-                meld2Range = scrollIndex - set2StarterIndex;
+                meld2Range = scrollIndex - meld2StarterIndex;
             }
         }
-        if (set3StarterIndex != -1)
+        if (meld3StarterIndex != -1)
         {
             // scrollIndex is the hand's end when no card followed the third meld, so that meld runs
             // to the end of the hand.
-            meld3Range = scrollIndex - set3StarterIndex;
+            meld3Range = scrollIndex - meld3StarterIndex;
         }
         float borderInterval = 126f;
 
-        if (set1StarterIndex != -1)
+        if (meld1StarterIndex != -1)
         {
             Vector3 pos = HandZone.transform.position;
             pos.x -= (HandZone.transform.childCount - 3) / 2 * interval;
@@ -215,7 +215,7 @@ public class PhomPlayerSlot : PhomSlot
             MeldBorders[0].GetComponent<RectTransform>().sizeDelta = new Vector2(meld1Range * borderInterval + 30, 200);
             MeldBorders[0].SetActive(true);
         }
-        if (set2StarterIndex != -1)
+        if (meld2StarterIndex != -1)
         {
             Vector3 pos = HandZone.transform.position;
             pos.x -= (HandZone.transform.childCount - 3) / 2 * interval;
@@ -229,7 +229,7 @@ public class PhomPlayerSlot : PhomSlot
             MeldBorders[1].GetComponent<RectTransform>().sizeDelta = new Vector2(meld2Range * borderInterval + 30, 200);
             MeldBorders[1].SetActive(true);
         }
-        if (set3StarterIndex != -1)
+        if (meld3StarterIndex != -1)
         {
             Vector3 pos = HandZone.transform.position;
             pos.x -= (HandZone.transform.childCount - 3) / 2 * interval;
