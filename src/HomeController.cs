@@ -459,14 +459,14 @@ public class HomeController : MonoBehaviour {
 		// throws.
 		string dataInvited = _param.GetString("ivn");
 
-		string[] temp = dataInvited.Split('#');
-		string _userInviteName = temp[0];
-		int _roomID = int.Parse(temp[1]);
-		int _gid = int.Parse(temp[2]);
-		int _bet = int.Parse(temp[3]);
-		long _minChip = long.Parse(temp[4]);
-		long _maxChip = long.Parse(temp[5]);
-		string _textInvite = temp[6];
+		string[] invitedFields = dataInvited.Split('#');
+		string _userInviteName = invitedFields[0];
+		int _roomID = int.Parse(invitedFields[1]);
+		int _gid = int.Parse(invitedFields[2]);
+		int _bet = int.Parse(invitedFields[3]);
+		long _minChip = long.Parse(invitedFields[4]);
+		long _maxChip = long.Parse(invitedFields[5]);
+		string _textInvite = invitedFields[6];
 
 		// Set here so a later join from this invite goes to the inviter's game.
 		GameHelper.currentGid = _gid;
@@ -660,7 +660,7 @@ public class HomeController : MonoBehaviour {
                 this.RspInvited(param);
                 break;
             case "5"://before join game room
-                this.LoadWatingRoom(param);
+                this.LoadWaitingRoom(param);
                 break;
             case "-1":
                 this.RspError(param);
@@ -772,10 +772,10 @@ public class HomeController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Loads the wating room.
+    /// Loads the waiting room.
     /// </summary>
     /// <param name="param">Parameter.</param>
-    void LoadWatingRoom(GamePacket param)
+    void LoadWaitingRoom(GamePacket param)
     {
         int idGameChange = param.GetInt("gid");
         GameHelper.currentGid = idGameChange;
