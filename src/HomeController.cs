@@ -780,7 +780,7 @@ public class HomeController : MonoBehaviour {
         int idGameChange = param.GetInt("gid");
         GameHelper.currentGid = idGameChange;
         // Game id 3 has its own scene; every other game goes through the waiting room.
-        if (idGameChange == 3)
+        if (idGameChange == (int)GAMEID.TaiXiu)
         {
             GameHelper.ChangeScene(GameScene.TaiXiuScene);
         }
