@@ -236,8 +236,8 @@ public class LobbyController : MonoBehaviour
     /// </summary>
     private void RspInvited(GamePacket _param)
     {
-        string _inviteUser = _param.GetString("ivn");
-        string[] _arrData = _inviteUser.Split('#');
+        string _inviteData = _param.GetString("ivn");
+        string[] _arrData = _inviteData.Split('#');
 
         string _inviterName = _arrData[0];
         int _roomID = int.Parse(_arrData[1]);
