@@ -185,15 +185,15 @@ public class LobbyView : MonoBehaviour
         ItemRoomView _itemRoom;
         if (_index >= lstRoomFresher.Count)
         {
-            GameObject _obj = GameObject.Instantiate(objItemRoom);
-            _obj.transform.SetParent(trsfItemRoomFresherParent);
+            GameObject _objItemRoom = GameObject.Instantiate(objItemRoom);
+            _objItemRoom.transform.SetParent(trsfItemRoomFresherParent);
             // Places the new row at _index under the parent, so the visual order matches the list
             // order.
-            _obj.transform.SetSiblingIndex(_index);
-            _obj.transform.localScale = Vector3.one;
-            _obj.transform.position = Vector3.zero;
+            _objItemRoom.transform.SetSiblingIndex(_index);
+            _objItemRoom.transform.localScale = Vector3.one;
+            _objItemRoom.transform.position = Vector3.zero;
 
-            _itemRoom = _obj.GetComponent<ItemRoomView>();
+            _itemRoom = _objItemRoom.GetComponent<ItemRoomView>();
             lstRoomFresher.Add(_itemRoom);
         }
         else
@@ -212,13 +212,13 @@ public class LobbyView : MonoBehaviour
         ItemRoomView _itemRoom;
         if (_index >= lstRoomJunior.Count)
         {
-            GameObject _obj = GameObject.Instantiate(objItemRoom);
-            _obj.transform.SetParent(trsfItemRoomJuniorParent);
-            _obj.transform.SetSiblingIndex(_index);
-            _obj.transform.localScale = Vector3.one;
-            _obj.transform.position = Vector3.zero;
+            GameObject _objItemRoom = GameObject.Instantiate(objItemRoom);
+            _objItemRoom.transform.SetParent(trsfItemRoomJuniorParent);
+            _objItemRoom.transform.SetSiblingIndex(_index);
+            _objItemRoom.transform.localScale = Vector3.one;
+            _objItemRoom.transform.position = Vector3.zero;
 
-            _itemRoom = _obj.GetComponent<ItemRoomView>();
+            _itemRoom = _objItemRoom.GetComponent<ItemRoomView>();
             lstRoomJunior.Add(_itemRoom);
         }
         else
@@ -234,13 +234,13 @@ public class LobbyView : MonoBehaviour
         ItemRoomView _itemRoom;
         if (_index >= lstRoomSenior.Count)
         {
-            GameObject _obj = GameObject.Instantiate(objItemRoom);
-            _obj.transform.SetParent(trsfItemRoomSeniorParent);
-            _obj.transform.SetSiblingIndex(_index);
-            _obj.transform.localScale = Vector3.one;
-            _obj.transform.position = Vector3.zero;
+            GameObject _objItemRoom = GameObject.Instantiate(objItemRoom);
+            _objItemRoom.transform.SetParent(trsfItemRoomSeniorParent);
+            _objItemRoom.transform.SetSiblingIndex(_index);
+            _objItemRoom.transform.localScale = Vector3.one;
+            _objItemRoom.transform.position = Vector3.zero;
 
-            _itemRoom = _obj.GetComponent<ItemRoomView>();
+            _itemRoom = _objItemRoom.GetComponent<ItemRoomView>();
             lstRoomSenior.Add(_itemRoom);
         }
         else
