@@ -100,8 +100,8 @@ public class LobbyView : MonoBehaviour
     /// <param name="_controller"></param>
     public void Init(LobbyController _controller)
     {
-        // Controller must be set before the listeners are added, because line 116 reads Controller
-        // directly and would throw if it were still null.
+        // Controller must be set before the listeners are added, because the btnAvatar listener reads
+        // Controller directly and would throw if it were still null.
         Controller = _controller;
 
         btnExit.onClick.AddListener(ExitOnClick);
