@@ -145,11 +145,11 @@ public class HomeView : MonoBehaviour
     {
         float height = Screen.height;
         float width = Screen.width;
-        float ratio1 = width / height;
+        float screenRatio = width / height;
 
-        float ratio2 = 1.4545455f;
+        float minRatio169 = 1.4545455f;
 
-        bool is169 = ratio1 > ratio2;
+        bool is169 = screenRatio > minRatio169;
         for (int i = 0; i < lstEffect169.Count; i++)
         {
             lstEffect169[i].SetActive(is169);
@@ -171,11 +171,11 @@ public class HomeView : MonoBehaviour
 
         float height = Screen.height;
         float width = Screen.width;
-        float ratio1 = width / height;
+        float screenRatio = width / height;
 
-        float ratio2 = 1.4545455f;
+        float minRatio169 = 1.4545455f;
 
-        bool is169 = ratio1 > ratio2;
+        bool is169 = screenRatio > minRatio169;
 
         for (int i = 0; i < lstEffect169.Count; i++)
         {
