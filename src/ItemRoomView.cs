@@ -40,7 +40,7 @@ public class ItemRoomView : MonoBehaviour
         isPass = false;
     }
 
-    public void Show(ItemRoomInfo _room, bool _indexOld, bool _isPass, BaseCallBack.onCallBackInt _callBack)
+    public void Show(ItemRoomInfo _room, bool _indexOdd, bool _isPass, BaseCallBack.onCallBackInt _callBack)
     {
         txtRoomId.text = _room.ID.ToString();
         txtBet.text = _room.Bet.ToString();
@@ -51,7 +51,7 @@ public class ItemRoomView : MonoBehaviour
         {
             trsfParentPlayer.GetChild(i).gameObject.SetActive(i < _room.PlayerMax);
             trsfParentPlayer.GetChild(i).GetChild(0).gameObject.SetActive(i < _room.PlayerCurrent);
-            imgBg.color = _indexOld ? new Color(0, 0, 0, .3f) : new Color(0, 0, 0, .1f);
+            imgBg.color = _indexOdd ? new Color(0, 0, 0, .3f) : new Color(0, 0, 0, .1f);
         }
 
         objLock.SetActive(_isPass);
