@@ -35,7 +35,7 @@ public class ItemRoomView : MonoBehaviour
         txtBet = transform.GetChild(2).GetComponent<Text>();
 
         objLock = transform.GetChild(4).gameObject;
-        trsfParentPlayer = transform.GetChild(3).transform;
+        trsfParentPlayer = transform.GetChild(3);
 
         isPass = false;
     }
