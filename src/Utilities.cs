@@ -4,7 +4,7 @@ public class Utilities
 {
     private static long BILLION = 1000000000;
     private static long MILLION = 1000000;
-    private static long THOUNSAND = 1000;
+    private static long THOUSAND = 1000;
 
     public static string GetStringMoneyByLong(long money)
     {
@@ -29,9 +29,9 @@ public class Utilities
         {
             return _chip / MILLION + "M";
         }
-        if (_chip > THOUNSAND)
+        if (_chip > THOUSAND)
         {
-            return _chip / THOUNSAND + "K";
+            return _chip / THOUSAND + "K";
         }
         return _chip.ToString();
     }
