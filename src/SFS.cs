@@ -144,8 +144,8 @@ public class SFS : MonoBehaviour
         // Listen some core events  
         sfs.AddEventListener(SFSEvent.CONNECTION, OnConnection);
         sfs.AddEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLost);
-        sfs.AddEventListener(SFSEvent.LOGIN, OnLoggin);
-        sfs.AddEventListener(SFSEvent.LOGIN_ERROR, OnLogginError);
+        sfs.AddEventListener(SFSEvent.LOGIN, OnLogin);
+        sfs.AddEventListener(SFSEvent.LOGIN_ERROR, OnLoginError);
         sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
         sfs.AddEventListener(SFSEvent.PUBLIC_MESSAGE, OnPublicMessage);
         sfs.AddEventListener(SFSEvent.ADMIN_MESSAGE, OnAdminMessage);
@@ -224,9 +224,9 @@ public class SFS : MonoBehaviour
     }
 
     /// <summary>
-    /// OnLoggin
+    /// OnLogin
     /// </summary>
-    private void OnLoggin(BaseEvent evt)
+    private void OnLogin(BaseEvent evt)
     {
         Debug.Log("OnLogin");
 
@@ -240,9 +240,9 @@ public class SFS : MonoBehaviour
     }
 
     /// <summary>
-    /// OnLogginError
+    /// OnLoginError
     /// </summary>
-    private void OnLogginError(BaseEvent evt)
+    private void OnLoginError(BaseEvent evt)
     {
         Debug.Log("Loggin fail");
         print("Connect error, reason: " + evt.Params["errorMessage"]);
