@@ -54,7 +54,7 @@ public class SFS : MonoBehaviour
     void Awake()
     {
         Application.runInBackground = true;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         // A second SFS object destroys itself and leaves instance to the first.
         if (instance != null && instance != this)
         {
