@@ -106,7 +106,7 @@ public class SFS : MonoBehaviour
 
         // Game id 3 joins through packet "1", which carries no "gid". Every other game sends "5"
         // with its id.
-        if (gid == 3)
+        if (gid == (int)GAMEID.TaiXiu)
         {
             GamePacket _packet = new GamePacket("1");
             SendZoneRequest(_packet);
