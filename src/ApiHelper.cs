@@ -12,8 +12,8 @@ public class ApiHelper : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject obj = new GameObject("ApiHelper");
-                instance = obj.AddComponent<ApiHelper>();
+                GameObject helperObject = new GameObject("ApiHelper");
+                instance = helperObject.AddComponent<ApiHelper>();
             }
             return instance;
         }
