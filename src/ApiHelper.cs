@@ -29,26 +29,24 @@ public class ApiHelper : MonoBehaviour
         StartCoroutine(Thread(_level, _url, _callBack));
     }
 
-    public IEnumerator Thread(string _name, string _url, BaseCallBack.onCallBackStringSprite _spr)
+    public IEnumerator Thread(string _name, string _url, BaseCallBack.onCallBackStringSprite _callBack)
 	{
-		var s = _name;
 		WWW www = new WWW(_url);
 		yield return www;
 		Texture2D mainImage = www.texture;
 		Sprite spr = string.IsNullOrEmpty(www.error) ? Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f)) : null;
 		www.Dispose();
-		_spr(s, spr);
+		_callBack(_name, spr);
 	}
 
-    public IEnumerator Thread(int _level, string _url, BaseCallBack.onCallBackIntSprite _spr)
+    public IEnumerator Thread(int _level, string _url, BaseCallBack.onCallBackIntSprite _callBack)
     {
-        var s = _level;
         WWW www = new WWW(_url);
         yield return www;
         Texture2D mainImage = www.texture;
         Sprite spr = string.IsNullOrEmpty(www.error) ? Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f)) : null;
         www.Dispose();
-        _spr(_level, spr);
+        _callBack(_level, spr);
     }
 
 }
