@@ -75,8 +75,8 @@ public class API : MonoBehaviour
         {
             if (instance == null)
             {
-                GameObject obj = new GameObject("API");
-                instance = obj.AddComponent<API>();
+                GameObject apiObject = new GameObject("API");
+                instance = apiObject.AddComponent<API>();
             }
             return instance;
         }
