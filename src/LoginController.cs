@@ -179,11 +179,11 @@ public class LoginController : MonoBehaviour
         JSONNode nodeStatic = _nodeAssets["static_content"];
         DataHelper.LinkVipPoint = API.Instance.DOMAIN + "/" + nodeStatic["vippoint"].Value;
         DataHelper.LinkExchange = API.Instance.DOMAIN + "/" + nodeStatic["doithuong"].Value;
-        DataHelper.AddLinkWebView(5, nodeStatic["game_tienlen"].Value);
-        DataHelper.AddLinkWebView(1, nodeStatic["game_xito"].Value);
-        DataHelper.AddLinkWebView(2, nodeStatic["game_binh"].Value);
-        DataHelper.AddLinkWebView(4, nodeStatic["game_phom"].Value);
-        DataHelper.AddLinkWebView(3, nodeStatic["game_taixiu"].Value);
+        DataHelper.AddLinkWebView((int)GAMEID.TLMN, nodeStatic["game_tienlen"].Value);
+        DataHelper.AddLinkWebView((int)GAMEID.XiTo, nodeStatic["game_xito"].Value);
+        DataHelper.AddLinkWebView((int)GAMEID.MauBinh, nodeStatic["game_binh"].Value);
+        DataHelper.AddLinkWebView((int)GAMEID.Phom, nodeStatic["game_phom"].Value);
+        DataHelper.AddLinkWebView((int)GAMEID.TaiXiu, nodeStatic["game_taixiu"].Value);
 
         // AVATAR
         JSONNode nodeAvatar = _nodeAssets["avatar"];
