@@ -103,7 +103,7 @@ public class LoginController : MonoBehaviour
                 foreach (System.Collections.DictionaryEntry item in events)
                 {
                     string key = item.Key.ToString();
-                    if (nodeEvent[key]["android"].AsInt < 15)
+                    if (nodeEvent[key]["android"].AsInt < API.Version)
                         nodeEvent.Remove(key);
                 }
 
@@ -151,7 +151,7 @@ public class LoginController : MonoBehaviour
                 Debug.Log("ENABLE PAYMENT PLATFORM: " + isPayment);
 
                 if (isPayment)
-                    isPayment = nodeVersion["version"].AsInt >= 15;
+                    isPayment = nodeVersion["version"].AsInt >= API.Version;
             }
         }
         GameHelper.EnablePayment = isPayment;
@@ -164,7 +164,7 @@ public class LoginController : MonoBehaviour
         if (_node["exchange_status"].AsInt == 1)
         {
             JSONNode nodeVersion = _node["version"];
-            exchangeIsOn = nodeVersion["android"]["version"].AsInt >= 15;
+            exchangeIsOn = nodeVersion["android"]["version"].AsInt >= API.Version;
         }
 
         GameHelper.EnableExchange = exchangeIsOn;
