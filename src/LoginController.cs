@@ -100,9 +100,9 @@ public class LoginController : MonoBehaviour
                 JSONNode nodeEvent_Count = new JSONNode();
                 System.Collections.IDictionary events = MiniJSON.Json.Deserialize(nodeEvent.ToString()) as System.Collections.IDictionary;
 
-                foreach (System.Collections.DictionaryEntry item in events)
+                foreach (System.Collections.DictionaryEntry eventEntry in events)
                 {
-                    string key = item.Key.ToString();
+                    string key = eventEntry.Key.ToString();
                     if (nodeEvent[key]["android"].AsInt < API.Version)
                         nodeEvent.Remove(key);
                 }
@@ -217,11 +217,11 @@ public class LoginController : MonoBehaviour
         {
             string _url = nodeVippoint[i].Value;
             int _level = i;
-            ApiHelper.Instance.CallBack(_level, API.PREFIX_VIPPOINT + _url, (_level2, _spr) =>
+            ApiHelper.Instance.CallBack(_level, API.PREFIX_VIPPOINT + _url, (_vipLevel, _spr) =>
             {
                 countVip++;
 
-                DataHelper.AddVip(_level2, _spr);
+                DataHelper.AddVip(_vipLevel, _spr);
 
                 if (countVip == nodeVippoint.Count)
                 {
@@ -270,7 +270,7 @@ public class LoginController : MonoBehaviour
         if (DontDestroyManager.instance)
             return;
 
-        GameObject obj = Instantiate(objDontDestroy);
+        GameObject dontDestroy = Instantiate(objDontDestroy);
         /*==================ONESIGNAL==================*/
         OneSignal.SetLogLevel(OneSignal.LOG_LEVEL.VERBOSE, OneSignal.LOG_LEVEL.NONE);
 
@@ -287,9 +287,9 @@ public class LoginController : MonoBehaviour
     public void BtnFogetPasswordOnClick()
     {
         PlaySound("Sounds/Common/Click");
-        API.Instance.RequestInit(_json0 =>
+        API.Instance.RequestInit(_json =>
         {
-            JSONNode resNode = JSONNode.Parse(_json0);
+            JSONNode resNode = JSONNode.Parse(_json);
             if (resNode["off"].AsInt == 1)
             {
                 ShowMaintenance();
@@ -472,9 +472,9 @@ public class LoginController : MonoBehaviour
     public void BtnSignUpOnClick(string _uname, string _pass, string _passConfirm)
     {
         PlaySound("Sounds/Common/Click");
-        API.Instance.RequestInit(_json0 =>
+        API.Instance.RequestInit(_json =>
         {
-            JSONNode resNode = JSONNode.Parse(_json0);
+            JSONNode resNode = JSONNode.Parse(_json);
             if (resNode["off"].AsInt == 1)
             {
                 ShowMaintenance();
