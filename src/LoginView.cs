@@ -63,7 +63,7 @@ public class LoginView : MonoBehaviour {
         btnSignUp.onClick.AddListener(BtnSignUpOnClick);
         btnParent.onClick.AddListener(BtnParentOnClick);
         btnParent2.onClick.AddListener(BtnParentOnClick);
-        // This binds straight to Controller, so it must come after the assignment at line 537.
+        // This binds straight to Controller, so it must come after the assignment above.
         btnFogetPass.onClick.AddListener(Controller.BtnFogetPasswordOnClick);
 
         // The test toggle only shows or hides the txtTest label.
