@@ -22,7 +22,6 @@ public class CountDownManager : MonoBehaviour
 		
 		if (timer > 0)
 		{
-			int t = (int)timer;
 			timer -= Time.deltaTime;
 			ShowTime();
 		}
@@ -39,8 +38,8 @@ public class CountDownManager : MonoBehaviour
 
 	void ShowTime()
 	{
-		int t = (int)timer;
-		txtTime.text = t.ToString();
+		int seconds = (int)timer;
+		txtTime.text = seconds.ToString();
 	}
 
 	public void Stop()
