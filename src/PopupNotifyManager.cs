@@ -41,7 +41,7 @@ public class PopupNotifyManager : MonoBehaviour
         txt.text = _msg;
         // Start x grows by 100 for every 5 characters. For example, a 23-character message starts
         // at 500.
-        float x = (float)(_msg.Length / 5 + 1) * 100f;
+        float x = (_msg.Length / 5 + 1) * PartWidth;
         rectText.anchoredPosition = new Vector2(x, 0f);
         rectText.pivot = new Vector2(1f, 0.5f);
         panel.SetActive(true);
