@@ -22,11 +22,11 @@ public class ItemSmsProviderView : MonoBehaviour
         Provider = _provider;
 
         // Throws on an empty provider string, since the first character is read directly.
-        string s = _provider[0].ToString();
-        s = s.ToUpper();
+        string firstLetter = _provider[0].ToString();
+        firstLetter = firstLetter.ToUpper();
         // Replace swaps every occurrence of the first character, not only the first, so "abcab"
         // shows as "AbcAb"; Provider keeps the raw value.
-        _provider = _provider.Replace(_provider[0].ToString(), s);
+        _provider = _provider.Replace(_provider[0].ToString(), firstLetter);
         txtProvider.text = _provider;
 
         itemOnClick = _onClick;
