@@ -17,7 +17,7 @@ public class ItemSmsView : MonoBehaviour {
     private string cost = string.Empty;
 
     #region PUBLIC METHOD
-    public void Init(int _index, string _cost, string _chip, string _gold, string _provider, BaseCallBack.onCallBackString _itemClick)
+    public void Init(int _index, string _cost, string _chip, string _gold, string _sms, BaseCallBack.onCallBackString _itemClick)
     {
         txtChip = transform.FindChild("TxtValueChip").GetComponent<Text>();
         txtGold = transform.FindChild("TxtValueGold").GetComponent<Text>();
