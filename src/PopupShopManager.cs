@@ -189,16 +189,16 @@ public class PopupShopManager : MonoBehaviour {
 
 		Debug.Log("List Provider: "+lstCardProvider);
 
-		string[] s = lstCardCost.Split ('#');
-		string[] s1 = lstCardChip.Split ('#');
-		string[] s2 = lstCardGold.Split ('#');
+		string[] costs = lstCardCost.Split ('#');
+		string[] chips = lstCardChip.Split ('#');
+		string[] golds = lstCardGold.Split ('#');
 		txtCardChip.text = string.Empty;
 		txtCardGold.text = string.Empty;
 		txtCardCost.text = string.Empty;
-		for (int i = 0; i < s.Length; ++i) {
-			txtCardCost.text +=    s[i] + "\n";
-			txtCardChip.text += s1[i] + "\n";
-			txtCardGold.text += s2[i] + "\n";
+		for (int i = 0; i < costs.Length; ++i) {
+			txtCardCost.text +=    costs[i] + "\n";
+			txtCardChip.text += chips[i] + "\n";
+			txtCardGold.text += golds[i] + "\n";
 		}
 	}
 
@@ -215,9 +215,9 @@ public class PopupShopManager : MonoBehaviour {
 		API.Instance.RequestShopCard (chooseProvider[dropProvider.value], inputCardPin.text, inputCardSerial.text, RspShopCard);
 	}
 
-	void RspShopCard (string s) {
-		Debug.Log("Nap card: "+s);
-		JSONNode results = JSON.Parse (s);
+	void RspShopCard (string _json) {
+		Debug.Log("Nap card: "+_json);
+		JSONNode results = JSON.Parse (_json);
 
 		GameHelper.IsUpgradeVip = results["msg_upgrade_vip"].Value;
 		
@@ -266,16 +266,16 @@ public class PopupShopManager : MonoBehaviour {
 		foreach (DictionaryEntry de in _dataSms) {
 			dictProviderData.Add (de.Key.ToString(), de.Value as IDictionary);	// PROVIDER VALUE
 		}
-		foreach (string s in dictProviderData.Keys) {
-			IDictionary item = dictProviderData[s];
-			if (item == null) {
+		foreach (string provider in dictProviderData.Keys) {
+			IDictionary providerData = dictProviderData[provider];
+			if (providerData == null) {
 				
 			} else {
-				GameObject o = Instantiate (objItemProvider);
-				o.transform.SetParent (trsfSmsParentProvider);
-				o.transform.localScale = Vector3.one;
-				o.GetComponent<ItemSmsProviderView>().Init (s, ItemSmsProviderOnClick);
-				dictProvider.Add(s, o.GetComponent<ItemSmsProviderView>());
+				GameObject goProvider = Instantiate (objItemProvider);
+				goProvider.transform.SetParent (trsfSmsParentProvider);
+				goProvider.transform.localScale = Vector3.one;
+				goProvider.GetComponent<ItemSmsProviderView>().Init (provider, ItemSmsProviderOnClick);
+				dictProvider.Add(provider, goProvider.GetComponent<ItemSmsProviderView>());
 			}
 		}
 
@@ -283,11 +283,11 @@ public class PopupShopManager : MonoBehaviour {
 		// the headline, which is no dictionary, is skipped. The rows are assumed to match for
 		// every provider, since a click looks its cost up under CurrentProvider.
 		int index = 1;
-		foreach (string s in dictProviderData.Keys) {
-			if (dictProviderData[s] == null) {
+		foreach (string provider in dictProviderData.Keys) {
+			if (dictProviderData[provider] == null) {
 				continue;
 			}
-			foreach (DictionaryEntry entryValue in dictProviderData[s]) {
+			foreach (DictionaryEntry entryValue in dictProviderData[provider]) {
 				GameObject goItemSms = Instantiate (objItemSMS);
 				goItemSms.transform.SetParent (trsfSmsParentItem);
 				goItemSms.transform.localScale = Vector3.one;
@@ -303,18 +303,18 @@ public class PopupShopManager : MonoBehaviour {
 		}
 	}
 
-	void ItemSmsProviderOnClick (string _s) {
+	void ItemSmsProviderOnClick (string _provider) {
 		SoundManager.PlaySound ("Sounds/Common/Click");
 
-		CurrentProvider = _s;
+		CurrentProvider = _provider;
 		ToggleOnChange(true);
 	}
 
 	void ItemSmsOnClick (string _cost) {
 		SoundManager.PlaySound ("Sounds/Common/Click");
 
-		IDictionary item = dictProviderData[CurrentProvider];
-		IDictionary childItemDict = GetDictChild (_cost, item);
+		IDictionary providerData = dictProviderData[CurrentProvider];
+		IDictionary childItemDict = GetDictChild (_cost, providerData);
 
 		string syncCode = GetValue ("sms", childItemDict);
 		// Spaces are percent-encoded so the body survives inside the sms: URI.
@@ -497,8 +497,8 @@ public class PopupShopManager : MonoBehaviour {
 			// With no provider picked yet, the first key in dictProvider is used. If no provider
 			// buttons were made, the lookup below throws.
 			if (string.IsNullOrEmpty(CurrentProvider)) {
-				foreach (string s in dictProvider.Keys) {
-					CurrentProvider = s;
+				foreach (string provider in dictProvider.Keys) {
+					CurrentProvider = provider;
 					break;
 				}
 			}
@@ -513,20 +513,18 @@ public class PopupShopManager : MonoBehaviour {
 	/// Callers passing that to Parse will then throw.
 	/// </summary>
 	string GetValue (string _key, IDictionary _data) {
-		string s = string.Empty;
-
 		foreach (DictionaryEntry dict in _data) {
 			if (dict.Key.ToString ().Equals (_key)) {
 				return dict.Value.ToString ();
 			}
 		}
 
-		return s;
+		return string.Empty;
 	}
 
 	string GetValueChild (string _keyChild, DictionaryEntry _entry) {
-		IDictionary dictInApp = _entry.Value as IDictionary;
-		foreach (DictionaryEntry entryKey in dictInApp) {
+		IDictionary dictChild = _entry.Value as IDictionary;
+		foreach (DictionaryEntry entryKey in dictChild) {
 			if (entryKey.Key.ToString ().Equals (_keyChild)) {
 				return entryKey.Value.ToString ();
 			}
