@@ -146,7 +146,7 @@ public class PopupAchivementManager : MonoBehaviour {
 
         if (_index >= trsfRichParent.childCount)
         {
-            GameObject itemTop = (GameObject)Instantiate(objItemTopRich);
+            GameObject itemTop = Instantiate(objItemTopRich);
             itemTop.transform.SetParent(trsfRichParent);
             itemTop.transform.SetSiblingIndex(_index);
             itemTop.transform.localScale = Vector3.one;
@@ -172,7 +172,7 @@ public class PopupAchivementManager : MonoBehaviour {
 
         if (_index >= trsfWinParent.childCount)
         {
-            GameObject itemTop = (GameObject)Instantiate(objItemTopWin);
+            GameObject itemTop = Instantiate(objItemTopWin);
             itemTop.transform.SetParent(trsfWinParent);
             itemTop.transform.SetSiblingIndex(_index);
             itemTop.transform.localScale = Vector3.one;
@@ -194,7 +194,7 @@ public class PopupAchivementManager : MonoBehaviour {
 
         if (_index >= trsfEventParent.childCount)
         {
-            GameObject itemTop = (GameObject)Instantiate(objItemTopEvent);
+            GameObject itemTop = Instantiate(objItemTopEvent);
             itemTop.transform.SetParent(trsfEventParent);
             itemTop.transform.SetSiblingIndex(_index);
             itemTop.transform.localScale = Vector3.one;
@@ -371,36 +371,36 @@ public class PopupAchivementManager : MonoBehaviour {
         Debug.Log("RSP ___ EVENT TOP:\n" + node.ToString());
 
         // The event tab's label is set to the event's game name from the reply.
-        string gameName = (string)node["game"];
+        string gameName = node["game"];
         txtToggleTopEvent.text = gameName;
 
-        JSONNode mataData = node["data"];
-        for (int i = 0; i < mataData.Count; i++)
+        JSONNode metaData = node["data"];
+        for (int i = 0; i < metaData.Count; i++)
         {
-            string name = mataData[i]["username"].Value;
-            int win = mataData[i]["win"].AsInt;
-            int lose = mataData[i]["lose"].AsInt;
+            string name = metaData[i]["username"].Value;
+            int win = metaData[i]["win"].AsInt;
+            int lose = metaData[i]["lose"].AsInt;
             ShowItemTopWinEvent(i, name, win, lose);
         }
         // Removes leftover rows when this reply holds fewer entries than the last one.
-        ClearitemTopWinEvent(mataData.Count);
+        ClearitemTopWinEvent(metaData.Count);
     }
 
 
     private void RspTopRich(string _json)
     {
         JSONNode node = JSONNode.Parse(_json);
-        JSONNode mataData = node["data"];
-        Debug.Log(mataData.Count + " - " + mataData.ToString());
+        JSONNode metaData = node["data"];
+        Debug.Log(metaData.Count + " - " + metaData.ToString());
 
-        for (int i = 0; i < mataData.Count; i++)
+        for (int i = 0; i < metaData.Count; i++)
         {
-            string name = mataData[i]["username"].Value;
+            string name = metaData[i]["username"].Value;
             // The chip value arrives as text and must be a whole number, or long.Parse throws.
-            long chip = long.Parse(mataData[i]["items"]["chip"].Value);
+            long chip = long.Parse(metaData[i]["items"]["chip"].Value);
             ShowItemTopRich(i, name, chip);
         }
-        ClearitemTopRich(mataData.Count);
+        ClearitemTopRich(metaData.Count);
         LOADING = false;
     }
 
@@ -413,16 +413,16 @@ public class PopupAchivementManager : MonoBehaviour {
         SoundManager.PlaySound("Sounds/Common/Click");
         JSONNode node = JSONNode.Parse(_json);
 
-        JSONNode mataData = node["data"];
-        for (int i = 0; i < mataData.Count; i++)
+        JSONNode metaData = node["data"];
+        for (int i = 0; i < metaData.Count; i++)
         {
-            string name = mataData[i]["username"].Value;
-            int win = mataData[i]["win"].AsInt;
-            int lose = mataData[i]["lose"].AsInt;
-            int draw = mataData[i]["draw"].AsInt;
+            string name = metaData[i]["username"].Value;
+            int win = metaData[i]["win"].AsInt;
+            int lose = metaData[i]["lose"].AsInt;
+            int draw = metaData[i]["draw"].AsInt;
             ShowItemTopWin(i, name, win, lose, draw);
         }
-        ClearitemTopWin(mataData.Count);
+        ClearitemTopWin(metaData.Count);
     }
 
     private void RspTopWinXT(string _json)
