@@ -218,10 +218,10 @@ public class PopupLuckyWheelManager : MonoBehaviour
         // match the server at the moment of the spin.
         API.Instance.RequestLuckyWheelData(delegate(string json)
         {
-            JSONNode jSONNode = JSON.Parse(json);
-            Turn = jSONNode["turn"].AsInt;
+            JSONNode node = JSON.Parse(json);
+            Turn = node["turn"].AsInt;
             SetEnableImgFree(Turn > 0);
-            timeRemainSecond = (RemainTimeSecond = jSONNode["remain_time"].AsInt);
+            timeRemainSecond = (RemainTimeSecond = node["remain_time"].AsInt);
 	    ShowTimeRemain(timeRemainSecond);
             API.Instance.RequestStartWheel(RspStartLuckyWheel);
         });
@@ -232,32 +232,32 @@ public class PopupLuckyWheelManager : MonoBehaviour
         API.Instance.RequestLuckyWheelData(delegate(string _json)
         {
             Debug.Log("LuckyWheel Data: " + _json);
-            JSONNode jSONNode = JSON.Parse(_json);
-            JSONNode jSONNode2 = jSONNode["data"];
+            JSONNode node = JSON.Parse(_json);
+            JSONNode slots = node["data"];
             lstType = new List<string>();
             lstValue = new List<long>();
-            for (int i = 0; i < jSONNode2.Count; i++)
+            for (int i = 0; i < slots.Count; i++)
             {
-                lstType.Add(jSONNode2[i]["type"].Value);
-                lstValue.Add(long.Parse(jSONNode2[i]["value"].Value));
+                lstType.Add(slots[i]["type"].Value);
+                lstValue.Add(long.Parse(slots[i]["value"].Value));
             }
             // This divides by the slot count, so an empty "data" array would throw here. With 8
             // slots, each slot is 45°.
-            Part = 360 / jSONNode2.Count;
-            HourResetTime = jSONNode["reset_time"].AsInt;
-            Cost = long.Parse(jSONNode["chip"].Value);
-            Turn = jSONNode["turn"].AsInt;
-            timeRemainSecond = (RemainTimeSecond = jSONNode["remain_time"].AsInt);
+            Part = 360 / slots.Count;
+            HourResetTime = node["reset_time"].AsInt;
+            Cost = long.Parse(node["chip"].Value);
+            Turn = node["turn"].AsInt;
+            timeRemainSecond = (RemainTimeSecond = node["remain_time"].AsInt);
             // The play button is clickable only when no wait time remains. Otherwise the countdown
             // object is shown instead.
-            SetActiveBtnPlay(jSONNode["remain_time"].AsInt < 1);
-            string text = API.Instance.PrefixImage + jSONNode["wheel_image"].Value;
+            SetActiveBtnPlay(node["remain_time"].AsInt < 1);
+            string wheelImageUrl = API.Instance.PrefixImage + node["wheel_image"].Value;
             SetEnableImgFree(Turn > 0);
             // The wheel sprite is cached in a static field, so it is downloaded only once per run
             // and reused by later instances.
             if (sprWheel == null)
             {
-                StartCoroutine(GameHelper.Thread(text, ShowWheel));
+                StartCoroutine(GameHelper.Thread(wheelImageUrl, ShowWheel));
             }
             else
             {
@@ -274,12 +274,11 @@ public class PopupLuckyWheelManager : MonoBehaviour
 
     private void RspLuckyWheelUpdateTime(string _json)
     {
-        JSONNode jSONNode = JSON.Parse(_json);
-        JSONNode jSONNode2 = jSONNode["data"];
-        Turn = jSONNode["turn"].AsInt;
+        JSONNode node = JSON.Parse(_json);
+        Turn = node["turn"].AsInt;
         SetEnableImgFree(Turn > 0);
-        timeRemainSecond = (RemainTimeSecond = jSONNode["remain_time"].AsInt);
-        SetActiveBtnPlay(jSONNode["remain_time"].AsInt < 1);
+        timeRemainSecond = (RemainTimeSecond = node["remain_time"].AsInt);
+        SetActiveBtnPlay(node["remain_time"].AsInt < 1);
 
         ShowChip();
     }
@@ -304,26 +303,26 @@ public class PopupLuckyWheelManager : MonoBehaviour
     private void RspStartLuckyWheel(string _json)
     {
         Debug.Log(_json);
-        JSONNode jSONNode = JSON.Parse(_json);
-        if (jSONNode["code"].AsInt == -1)
+        JSONNode node = JSON.Parse(_json);
+        if (node["code"].AsInt == -1)
         {
-            ShowError(jSONNode["message"].Value);
+            ShowError(node["message"].Value);
             IsRolling = false;
         }
         else
         {
-            JSONNode jSONNode2 = jSONNode["rewards"];
-            long chip = long.Parse(jSONNode2["value"].Value);
-            string type = jSONNode2["type"].Value;
+            JSONNode rewards = node["rewards"];
+            long chip = long.Parse(rewards["value"].Value);
+            string type = rewards["type"].Value;
             // The server index is 1-based. Converting it to 0-based makes it match the slot order
             // used in GetRotationZ.
-            int index = jSONNode["index"].AsInt - 1;
-            JSONNode jSONNode3 = jSONNode["items"];
+            int index = node["index"].AsInt - 1;
+            JSONNode items = node["items"];
             // Balances are updated from the server before the wheel animates, so the new chip
             // total is already stored while it spins.
-            MyInfo.CHIP = long.Parse(jSONNode3["chip"].Value);
-            MyInfo.GOLD = long.Parse(jSONNode3["gold"].Value);
-            MyInfo.VIPPOINT = int.Parse(jSONNode3["vippoint"].Value);
+            MyInfo.CHIP = long.Parse(items["chip"].Value);
+            MyInfo.GOLD = long.Parse(items["gold"].Value);
+            MyInfo.VIPPOINT = int.Parse(items["vippoint"].Value);
             IsRolling = true;
             StartLuckyWheel(index, delegate
             {
@@ -438,12 +437,12 @@ public class PopupLuckyWheelManager : MonoBehaviour
     {
         // The 10° margins keep the pointer away from slot borders. With Part 45 and index 2, the
         // angle is picked in [100,125), because Random.Range on ints excludes the upper bound.
-        int num = Part * _index + 10;
-        int num2 = Part * (_index + 1) - 10;
-        int num3 = UnityEngine.Random.Range(num, num2) - 360;
+        int fromAngle = Part * _index + Distant;
+        int toAngle = Part * (_index + 1) - Distant;
+        int angle = UnityEngine.Random.Range(fromAngle, toAngle) - 360;
         // Subtracting another 3600 (10 turns) plus the 360 above gives eleven full negative turns
         // before the wheel lands on the slot.
-        float z = (float)num3 - 3600f;
+        float z = angle - 3600f;
         return new Vector3(0f, 0f, z);
     }
 }
