@@ -197,8 +197,8 @@ public class PopupInfomationManager : MonoBehaviour
         this.ShowErrorInfo(string.Empty);
         // The email check only looks for an "@" and a "." anywhere in the text; an empty email is
         // still sent, so the player can clear it.
-        bool flag = this.inputEmail.text.Contains("@") && this.inputEmail.text.Contains(".");
-        if (!flag)
+        bool isEmailValid = this.inputEmail.text.Contains("@") && this.inputEmail.text.Contains(".");
+        if (!isEmailValid)
         {
             if (string.IsNullOrEmpty(this.inputEmail.text))
             {
@@ -240,12 +240,12 @@ public class PopupInfomationManager : MonoBehaviour
     private void InitAvatar()
     {
         Dictionary<string, Sprite> avatars = DataHelper.GetAvatars();
-        foreach (string current in avatars.Keys)
+        foreach (string avatarName in avatars.Keys)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.objAvatar);
-            gameObject.transform.SetParent(this.trsfAvatarParent);
-            gameObject.transform.localScale = Vector3.one;
-            gameObject.GetComponent<ItemAvatarInfoView>().Init(current, avatars[current], new BaseCallBack.onCallBackString(this.ItemAvatarInfoOnClick));
+            GameObject goAvatar = UnityEngine.Object.Instantiate<GameObject>(this.objAvatar);
+            goAvatar.transform.SetParent(this.trsfAvatarParent);
+            goAvatar.transform.localScale = Vector3.one;
+            goAvatar.GetComponent<ItemAvatarInfoView>().Init(avatarName, avatars[avatarName], new BaseCallBack.onCallBackString(this.ItemAvatarInfoOnClick));
         }
         this.isInited = true;
         // Calls back into ShowPanelAvatar, which now takes the isInited branch and shows the
@@ -273,18 +273,18 @@ public class PopupInfomationManager : MonoBehaviour
     private void RspUpdateAvatar(string _json)
     {
         Debug.Log("Update AVATAR: " + SimpleJSON.JSONNode.Parse(_json).Value);
-        SimpleJSON.JSONNode jSONNode = SimpleJSON.JSONNode.Parse(_json);
+        SimpleJSON.JSONNode node = SimpleJSON.JSONNode.Parse(_json);
         // A non-empty "code" field means failure, as in RspUpdatePass: the saved avatar stays and
         // the server's message shows on the info panel.
-        if (!string.IsNullOrEmpty(jSONNode["code"].Value))
+        if (!string.IsNullOrEmpty(node["code"].Value))
         {
             this.BtnCancelUpdateAvatarOnClick();
-            this.ShowErrorInfo(jSONNode["message"].Value);
+            this.ShowErrorInfo(node["message"].Value);
             return;
         }
         // The name the server returns replaces the local choice, so MyInfo follows the server and
         // not the clicked item.
-        this.nameAvtCurrent = jSONNode["avatar"].Value;
+        this.nameAvtCurrent = node["avatar"].Value;
         MyInfo.AvatarName = this.nameAvtCurrent;
         MyInfo.sprAvatar = DataHelper.GetAvatar(this.nameAvtCurrent);
         this.SetEnablePanelRight(true, false, false);
@@ -307,11 +307,10 @@ public class PopupInfomationManager : MonoBehaviour
     {
         SoundManager.PlaySound("Sounds/Common/Click");
         this.SetEnablePanelRight(false, true, false);
-        InputField oldPass = this.inputOldPass;
-        string text = string.Empty;
-        this.inputNewPass2.text = text;
-        this.inputNewPass1.text = text;
-        oldPass.text = text;
+        string emptyText = string.Empty;
+        this.inputNewPass2.text = emptyText;
+        this.inputNewPass1.text = emptyText;
+        this.inputOldPass.text = emptyText;
         this.ShowErrorPass(string.Empty);
     }
 
@@ -335,19 +334,19 @@ public class PopupInfomationManager : MonoBehaviour
         {
             // An empty new password gets the minimum-length message, the same one the length check
             // below gives.
-            this.ShowErrorPass("Mật khẩu chứa ít nhất " + 6 + " ký tự.");
+            this.ShowErrorPass("Mật khẩu chứa ít nhất " + LoginController.MIN_CHAR_PASSWORD + " ký tự.");
         }
         else if (!this.inputNewPass1.text.Equals(this.inputNewPass2.text))
         {
             this.ShowErrorPass("Xác nhận mật khẩu không trùng khớp.");
         }
-        else if (this.inputNewPass1.text.Length < 6)
+        else if (this.inputNewPass1.text.Length < LoginController.MIN_CHAR_PASSWORD)
         {
-            this.ShowErrorPass("Mật khẩu chứa ít nhất " + 6 + " ký tự.");
+            this.ShowErrorPass("Mật khẩu chứa ít nhất " + LoginController.MIN_CHAR_PASSWORD + " ký tự.");
         }
-        else if (this.inputNewPass1.text.Length > 20)
+        else if (this.inputNewPass1.text.Length > LoginController.MAX_CHAR_PASSWORD)
         {
-            this.ShowErrorPass("Mật khẩu chứa nhiều nhất " + 20 + " ký tự.");
+            this.ShowErrorPass("Mật khẩu chứa nhiều nhất " + LoginController.MAX_CHAR_PASSWORD + " ký tự.");
         }
         else
         {
@@ -358,13 +357,13 @@ public class PopupInfomationManager : MonoBehaviour
     private void RspUpdatePass(string _json)
     {
         Debug.Log(_json);
-        SimpleJSON.JSONNode jSONNode = SimpleJSON.JSONNode.Parse(_json);
+        SimpleJSON.JSONNode node = SimpleJSON.JSONNode.Parse(_json);
         // A non-empty "code" field means failure; a failure with no message shows nothing.
-        if (!string.IsNullOrEmpty(jSONNode["code"].Value))
+        if (!string.IsNullOrEmpty(node["code"].Value))
         {
-            if (!string.IsNullOrEmpty(jSONNode["message"].Value))
+            if (!string.IsNullOrEmpty(node["message"].Value))
             {
-                this.ShowErrorPass(jSONNode["message"].Value);
+                this.ShowErrorPass(node["message"].Value);
             }
         }
         else
@@ -397,11 +396,10 @@ public class PopupInfomationManager : MonoBehaviour
 
     private void ClearPassword()
     {
-        InputField oldPass = this.inputOldPass;
-        string text = string.Empty;
-        this.inputNewPass2.text = text;
-        this.inputNewPass1.text = text;
-        oldPass.text = text;
+        string emptyText = string.Empty;
+        this.inputNewPass2.text = emptyText;
+        this.inputNewPass1.text = emptyText;
+        this.inputOldPass.text = emptyText;
     }
 
     /// <summary>
@@ -411,16 +409,16 @@ public class PopupInfomationManager : MonoBehaviour
     private void RspUpdateUserInfo(string _json)
     {
         Debug.Log(_json);
-        SimpleJSON.JSONNode jSONNode = SimpleJSON.JSONNode.Parse(_json);
-        if (!string.IsNullOrEmpty(jSONNode["code"].Value))
+        SimpleJSON.JSONNode node = SimpleJSON.JSONNode.Parse(_json);
+        if (!string.IsNullOrEmpty(node["code"].Value))
         {
-            this.ShowErrorInfo(jSONNode["message"].Value);
+            this.ShowErrorInfo(node["message"].Value);
             return;
         }
-        SimpleJSON.JSONNode jSONNode2 = jSONNode["info"];
-        MyInfo.PHONE = jSONNode2["phone"].Value;
-        MyInfo.CMND = jSONNode2["cmnd"].Value;
-        MyInfo.EMAIL = jSONNode2["email"].Value;
+        SimpleJSON.JSONNode info = node["info"];
+        MyInfo.PHONE = info["phone"].Value;
+        MyInfo.CMND = info["cmnd"].Value;
+        MyInfo.EMAIL = info["email"].Value;
         this.saveClick();
     }
 }
