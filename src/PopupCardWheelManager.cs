@@ -77,7 +77,7 @@ public class PopupCardWheelManager : MonoBehaviour {
     /// </summary>
     private long CHIP {
         get {
-            return chip = (long)MyInfo.CHIP;
+            return chip = MyInfo.CHIP;
         }
         set {
             MyInfo.CHIP = chip = value;
@@ -86,7 +86,7 @@ public class PopupCardWheelManager : MonoBehaviour {
 
     private long GOLD {
         get {
-            return gold = (long)MyInfo.GOLD;
+            return gold = MyInfo.GOLD;
         }
         set {
             MyInfo.GOLD = gold = value;
@@ -184,8 +184,8 @@ public class PopupCardWheelManager : MonoBehaviour {
     }
 
     private void ShowCashUser() {
-        txtChipUser.text = Utilities.GetStringMoneyByLong((long)CHIP);
-        txtGoldUser.text = Utilities.GetStringMoneyByLong((long)GOLD);
+        txtChipUser.text = Utilities.GetStringMoneyByLong(CHIP);
+        txtGoldUser.text = Utilities.GetStringMoneyByLong(GOLD);
     }
 
     public void Hide() {
