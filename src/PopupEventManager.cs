@@ -86,9 +86,9 @@ public class PopupEventManager : MonoBehaviour
         // order SimpleJSON uses.
         var jsonobject = MiniJSON.Json.Deserialize(nodeEvent.ToString()) as System.Collections.IDictionary;
         int index = 0;
-        foreach (DictionaryEntry item in jsonobject)
+        foreach (DictionaryEntry entry in jsonobject)
         {
-            if (item.Key.ToString().Equals("freewheel"))
+            if (entry.Key.ToString().Equals("freewheel"))
             {
                 // If no "freewheel" key exists, IndexWheel stays -1 and no event is the wheel.
                 IndexWheel = index;
@@ -106,12 +106,12 @@ public class PopupEventManager : MonoBehaviour
 
         for (int i = 0; i < EventCount; i++)
         {
-            var obj = Instantiate(objEventThumb);
-            obj.transform.SetParent(trsfItemParent);
-            obj.transform.localScale = Vector3.one;
+            var goThumb = Instantiate(objEventThumb);
+            goThumb.transform.SetParent(trsfItemParent);
+            goThumb.transform.localScale = Vector3.one;
 
             string urlSprThumb = API.Instance.PrefixImage + nodeEvent[i]["thumb"].Value;
-            lstItemThumb[i] = obj.GetComponent<ItemEventThumbView>();
+            lstItemThumb[i] = goThumb.GetComponent<ItemEventThumbView>();
             lstItemThumb[i].Init(i, urlSprThumb, ItemThumbOnClick);
 
             string urlSprBg = API.Instance.PrefixImage + nodeEvent[i]["bg"].Value;
@@ -287,14 +287,14 @@ public class PopupEventManager : MonoBehaviour
         panel.SetActive(false);
     }
 
-    public IEnumerator Thread(string _url1, BaseCallBack.onCallBackSprite _spr1)
+    public IEnumerator Thread(string _url, BaseCallBack.onCallBackSprite _callBack)
     {
-        WWW www1 = new WWW(_url1);
-        yield return www1;
-        Texture2D mainImage1 = www1.texture;
+        WWW www = new WWW(_url);
+        yield return www;
+        Texture2D mainImage = www.texture;
         // Uses the whole texture, pivoted at its centre.
-        Sprite spr = Sprite.Create(mainImage1, new Rect(0, 0, mainImage1.width, mainImage1.height), new Vector2(0.5f, 0.5f));
-        www1.Dispose();
-        _spr1(spr);
+        Sprite spr = Sprite.Create(mainImage, new Rect(0, 0, mainImage.width, mainImage.height), new Vector2(0.5f, 0.5f));
+        www.Dispose();
+        _callBack(spr);
     }
 }
