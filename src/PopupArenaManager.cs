@@ -133,10 +133,10 @@ public class PopupArenaManager : MonoBehaviour {
                 itemTop = trsfAchivParent.GetChild(i).GetComponent<ItemTopArenaView>();
             }
             else {
-                GameObject item = GameObject.Instantiate(objItemTop);
-                item.transform.SetParent(trsfAchivParent);
-                item.transform.localScale = Vector3.one;
-                itemTop = item.GetComponent<ItemTopArenaView>();
+                GameObject goItemTop = GameObject.Instantiate(objItemTop);
+                goItemTop.transform.SetParent(trsfAchivParent);
+                goItemTop.transform.localScale = Vector3.one;
+                itemTop = goItemTop.GetComponent<ItemTopArenaView>();
             }
             itemTop.Show(i + 1, _node[i]["username"].Value, Utilities.GetStringMoneyByLong(long.Parse(_node[i]["chip"].Value)));
             index++;
